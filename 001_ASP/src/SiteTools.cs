@@ -225,6 +225,15 @@ public static class SiteTools
     }
 
     /// <summary>
+    /// This function returns true if the path is absolute: from a drive root ("C:\x"), a UNC path ("\\server\share")
+    /// or from the file system root ("/x").  Paths such as "x\y", "\x" or "C:x" are relative.
+    /// </summary>
+    public static bool IsPathAbsolute(string path)
+    {
+        return Regex.IsMatch(path, @"^(?:[a-zA-Z]:[\\/]|\\\\|/)");
+    }
+
+    /// <summary>
     /// This method will return the supplied multiline string with the prefix at the beginning of each line.
     /// It also trims off any whitespaces at the end that might interfere with the prefix being returned.
     /// </summary>
@@ -533,15 +542,13 @@ public static class SiteTools
     /// </summary>
     public static bool RegKeyExists(string regkey)
     {
-        string nullStr = "NOT_FOUND";
-
-        // Get the value.  If the value doesn't exist, have the registry return an error
-        // message rather than the default value.  Since we have a unique message for each
-        // case we will know whether the key actually exists or not.
-        object o = Registry.GetValue(regkey, null, nullStr);
+        // Open the key read-only: a missing key gives null.  (Registry.GetValue can't tell, since
+        // Mono returns the default value for a missing key where Windows returns null.)
+        RegistryKey o = RegGetRegistryKey(regkey, false);
         if (o == null)
             return false;
 
+        o.Close();
         return true;
     }
     
@@ -796,6 +803,27 @@ public static class SiteTools
         return list[index];
     }
 
+
+    /// <summary>
+    /// This method returns the value of a public static property named by its full name "Namespace.Class.Property".  The class is
+    /// looked up in every loaded assembly.  An unknown class or property throws an ArgumentException.
+    /// </summary>
+    public static object GetPropertyFromObjectString(string fullPropertyName)
+    {
+        int i = fullPropertyName.LastIndexOf('.');
+        string typeName = (i > 0) ? fullPropertyName.Substring(0, i) : "";
+        string propertyName = fullPropertyName.Substring(i + 1);
+
+        foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+        {
+            Type t = a.GetType(typeName, false);
+            PropertyInfo pi = (t == null) ? null : t.GetProperty(propertyName, BindingFlags.Public | BindingFlags.Static);
+            if (pi != null)
+                return pi.GetValue(null, null);
+        }
+
+        throw new ArgumentException(String.Format("The static property \"{0}\" could not be found.", fullPropertyName));
+    }
 
     public static string GetSecureStringValue(SecureString ss)
     {

@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using Microsoft.Win32;
 using System.Text.RegularExpressions;
 using DesktopSystemsManagement.SoftwareDistribution.BeldavikScript.Actions;
+using SWDTools = SiteTools;
 
 namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
 {
@@ -619,11 +620,11 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
                 // The built-in service accounts are excluded from every profile run.
                 ProfilesProcessor pp = new ProfilesProcessor(ppmd, ppl, ppTarget, new string[] { "LOCAL SERVICE", "NETWORK SERVICE", "SYSTEM" }); 
                 
-                bool result = pp.SmackEm();
+                bool ppResult = pp.SmackEm();
                 // The overall result of all profiles is stored as both the result and the return
                 // value, which ProcessAction then reads back.
-                this.SetResult(result);
-                this.SetReturnValue(""+result);
+                this.SetResult(ppResult);
+                this.SetReturnValue(""+ppResult);
             }
 
             else

@@ -8,6 +8,7 @@ using System.Text.RegularExpressions;
 using System.IO;
 using System.Security.Principal;
 using System.Threading;
+using SWDTools = SiteTools;
 
 namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
 {

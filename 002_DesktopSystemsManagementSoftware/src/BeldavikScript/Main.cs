@@ -5,6 +5,7 @@ using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
 using System.Globalization;
 using Microsoft.Win32;
+using SWDTools = SiteTools;
 
 
 
