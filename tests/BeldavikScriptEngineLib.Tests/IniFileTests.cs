@@ -66,6 +66,7 @@ public class IniFileTests
     }
 }
 
+[Collection("Engine")]
 public class EngineVariableTests
 {
     [Fact]

@@ -223,7 +223,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
         
         public void SetResult(bool result)
         {
-            this.SetActionValue(RVN_RESULT, result.ToString());
+            this.SetActionValue(RVN_RESULT, SWDTools.IIf(result, "yes", "no"));
         }
         public bool GetResult()
         {
