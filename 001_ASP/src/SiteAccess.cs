@@ -108,12 +108,19 @@ public class SiteAccess
         NTUserID = NormalizeNTUserID(wi.Name);
 
         // Get all the NT Groups that the user is a member of
-        foreach(IdentityReference idr in wi.Groups)
+        try
         {
-            // Translate can throw for an unresolvable group SID; SiteData.UserSiteAccess catches
-            // that and falls back to an anonymous instance.
-            var ntAccount = (NTAccount)idr.Translate(typeof(NTAccount));
-            _ntGroups.Add(ntAccount.Value);
+            foreach(IdentityReference idr in wi.Groups)
+            {
+                // Translate can throw for an unresolvable group SID; SiteData.UserSiteAccess catches
+                // that and falls back to an anonymous instance.
+                var ntAccount = (NTAccount)idr.Translate(typeof(NTAccount));
+                _ntGroups.Add(ntAccount.Value);
+            }
+        }
+        catch (NotImplementedException)
+        {
+            // The runtime can't list groups (Mono): only the user's own permission row counts.
         }
 
         // Every permission row is read and filtered in memory, because matching needs the group

@@ -93,7 +93,7 @@ public class SiteError
         }
     }
 
-    public string GetHtmlTable(bool verbose)
+    public string GetHtmlTable(bool showExtendedErrorInfo)
     {
         using (StringWriter sw = new StringWriter())
         {
@@ -119,7 +119,7 @@ public class SiteError
             }
             // Verbose output lists every public property of the exception via reflection and every
             // session entry; non-verbose shows only the exception message.
-            if (verbose)
+            if (showExtendedErrorInfo)
             {
                 if (this.Exception != null)
                 {

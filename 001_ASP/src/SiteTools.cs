@@ -622,7 +622,7 @@ public static class SiteTools
     /// <summary>
     /// This method returns true if the specified string is a null reference or if its value is null or empty (ie "") 
     /// </summary>
-    public static bool IsStringNullOrEmpty(string s)
+    public static bool IsStringNullOrEmpty(this string s)
     {
         if (s == null)
             return true;

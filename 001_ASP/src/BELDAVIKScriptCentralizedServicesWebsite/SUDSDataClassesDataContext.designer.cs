@@ -1,4 +1,3 @@
-namespace BELDAVIKScriptCentralizedServicesWebsite {
 	using System.Data.Linq;
 	using System.Data.Linq.Mapping;
 	using System.Data;
@@ -316,5 +315,4 @@ namespace BELDAVIKScriptCentralizedServicesWebsite {
 			}
 		}
 	}
-}
 #pragma warning restore 1591

@@ -1,7 +1,5 @@
 #pragma warning disable 1591
 
-namespace BELDAVIKScriptCentralizedServices.Models
-{
 	using System.Data.Linq;
 	using System.Data.Linq.Mapping;
 	using System.Data;
@@ -21,9 +19,17 @@ namespace BELDAVIKScriptCentralizedServices.Models
     #endregion
 		
 		public BELDAVIKSiteDataContext() : 
-				base(global::System.Configuration.ConfigurationManager.ConnectionStrings["BELDAVIKSiteDataConnectionString"].ConnectionString, mappingSource)
+				base(CreateConnection(global::System.Configuration.ConfigurationManager.ConnectionStrings["BELDAVIKSiteDataConnectionString"]), mappingSource)
 		{
 			OnCreated();
+		}
+		
+		// The connection comes from the provider that the connection string's providerName names.
+		private static IDbConnection CreateConnection(global::System.Configuration.ConnectionStringSettings settings)
+		{
+			IDbConnection connection = global::System.Data.Common.DbProviderFactories.GetFactory(settings.ProviderName).CreateConnection();
+			connection.ConnectionString = settings.ConnectionString;
+			return connection;
 		}
 		
 		public BELDAVIKSiteDataContext(string connection) : 
@@ -527,5 +533,4 @@ namespace BELDAVIKScriptCentralizedServices.Models
 			}
 		}
 	}
-}
 #pragma warning restore 1591

@@ -1,0 +1,1 @@
+<%@ Application Language="C#" ClassName="BeldavikApplication" Inherits="ASP.global_asax" %>
