@@ -11,38 +11,6 @@ using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>
-/// Starts the site through the README's start script (it leaves what runs alone) with the Unix
-/// accounts the tests sign in as: Admin has FullControl, the others start with no rights.
-/// </summary>
-public class SiteFixture
-{
-    public const string Admin = "beldavikadmin", Plain = "beldavikuser", Carol = "beldavikcarol", Viewer = "beldavikviewer";
-    public static readonly string Mail = "/tmp/beldavik-site/mail";
-
-    public SiteFixture()
-    {
-        string root = AppDomain.CurrentDomain.BaseDirectory;
-        while (!File.Exists(Path.Combine(root, "BeldavikScript.sln"))) root = Path.GetDirectoryName(root);
-        foreach (var user in new[] { Admin, Plain, Carol, Viewer })
-            if (Run("id", "-u " + user) != 0) Assert.Equal(0, Run("useradd", "-M " + user));
-        Assert.Equal(0, Run("bash", Path.Combine(root, "001_ASP", "start-site.sh") + " " + Admin));
-    }
-
-    private static int Run(string file, string args)
-    {
-        var p = Process.Start(new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardOutput = true });
-        p.StandardOutput.ReadToEnd();
-        p.WaitForExit();
-        return p.ExitCode;
-    }
-}
-
-[CollectionDefinition("Site")]
-public class SiteCollection : ICollectionFixture<SiteFixture>
-{
-}
-
-/// <summary>
 /// A signed-in browser without script: it posts a page's form back as the page's controls would.
 /// </summary>
 public class Browser
