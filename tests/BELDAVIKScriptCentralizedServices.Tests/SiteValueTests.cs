@@ -1,7 +1,5 @@
 using System;
 using System.Net;
-using System.Net.Http;
-using System.Text;
 using Xunit;
 
 [Collection("Site")]
@@ -18,13 +16,13 @@ public class SiteValueTests
     [Fact]
     public void TheWebServiceFindsAComputersOU()
     {
-        var http = new HttpClient();
-        http.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes(SiteFixture.Admin + ":x")));
-        var request = new StringContent("<?xml version=\"1.0\" encoding=\"utf-8\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body>" +
-            "<GetComputerOU xmlns=\"http://dsmscript.example/\"><computerName>br001</computerName></GetComputerOU></soap:Body></soap:Envelope>", Encoding.UTF8, "text/xml");
-        request.Headers.Add("SOAPAction", "\"http://dsmscript.example/GetComputerOU\"");
+        var web = new WebClient { Credentials = new NetworkCredential(SiteFixture.Admin, "x") };
+        web.Headers.Add("Content-Type", "text/xml; charset=utf-8");
+        web.Headers.Add("SOAPAction", "\"http://dsmscript.example/GetComputerOU\"");
 
-        var response = http.PostAsync("http://127.0.0.1:8088/BELDAVIKCentralizedServices.asmx", request).Result.Content.ReadAsStringAsync().Result;
+        var response = web.UploadString("http://127.0.0.1:8088/BELDAVIKCentralizedServices.asmx",
+            "<?xml version=\"1.0\" encoding=\"utf-8\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body>" +
+            "<GetComputerOU xmlns=\"http://dsmscript.example/\"><computerName>br001</computerName></GetComputerOU></soap:Body></soap:Envelope>");
 
         Assert.Contains("<GetComputerOUResult>example.local/Sites/Branch</GetComputerOUResult>", response);
     }
