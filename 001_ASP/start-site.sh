@@ -17,6 +17,8 @@ admin=${1:-$(id -un)}
 pgbin=$(ls -d /usr/lib/postgresql/*/bin | sort -V | tail -n 1)
 
 mkdir -p "$run/mail" "$run/tmp" "$run/ldap"
+# One start at a time (tests start the site from several processes); the servers don't hold the lock.
+[ -n "${BELDAVIK_SITE_LOCK:-}" ] || BELDAVIK_SITE_LOCK=1 exec flock -o "$run/start.lock" bash "$0" "$@"
 
 # PostgreSQL refuses to run as root: root runs it as the postgres account.
 as_pg() {

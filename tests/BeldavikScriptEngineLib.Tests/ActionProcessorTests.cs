@@ -177,4 +177,14 @@ public class EngineParametersTests
         EngineParameters.ClearWindowsRunKey();
         Assert.Null(Registry.GetValue(EngineParameters.WindowsRunKey, "ResumeBELDAVIKScript" + session, null));
     }
+
+    [Fact]
+    public void AMissingTrayBalloonProgramIsLoggedAndReportedAsFalse()
+    {
+        Assert.False(EngineParameters.DisplayRebootBalloonMessage());
+
+        Assert.Equal("Reboot Required", Registry.GetValue(EngineParameters.EngineRegMachineKeyPath + @"\RebootBalloon", "BalloonTitle", null));
+        Assert.Matches(@"Starting process: ""[^""]*BeldavikScriptTrayBalloon.exe"" ParamRegPath=""[^""]*RebootBalloon""\n.* ERROR: ",
+            File.ReadAllText(EngineParameters.SessionLog.LogFile.Replace('\\', '/')));
+    }
 }
