@@ -69,8 +69,8 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
 
 				if ( SWDTools.StringArrayContains( user, _excluded ) || SWDTools.StringArrayContains( ntid, _excluded ) )
 					continue;
-				if ( SWDTools.StringsEqual( _target, "Current" ) ? !current
-					: !SWDTools.StringsEqual( _target, "EveryUser" ) && !SWDTools.StringsEqual( _target, ntid ) && !SWDTools.StringsEqual( _target, user ) )
+				bool named = SWDTools.StringsEqual( _target, "Current" ) ? current : SWDTools.StringArrayContains( _target, "EveryUser", ntid, user );
+				if ( !named )
 					continue;
 
 				result &= Call( SWDTools.JoinPath( "HKEY_USERS", sid ), ntid, sid, current, profileDir );
