@@ -1085,9 +1085,8 @@ namespace DesktopSystemsManagement.SoftwareDistribution
 
             string[] keys;    int index;
 
-            // keyBase is used as a regex pattern without escaping, and only the end is anchored.
-            // The base "Item" also matches "OldItem3".
-            Regex regex = new Regex(keyBase + @"(?<Index>\d+)$", RegexOptions.IgnoreCase | RegexOptions.Compiled);
+            // keyBase is used as a regex pattern without escaping.
+            Regex regex = new Regex("^" + keyBase + @"(?<Index>\d+)$", RegexOptions.IgnoreCase | RegexOptions.Compiled);
 
             keys = GetKeysFromSection(section, file);
 

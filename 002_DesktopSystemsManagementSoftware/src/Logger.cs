@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using DesktopSystemsManagement.SoftwareDistribution.BeldavikScript;
+using SWDTools = SiteTools;
 
 namespace DesktopSystemsManagement.SoftwareDistribution
 {
@@ -34,7 +35,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution
 			lock ( _lock )
 			{
 				string dir = Path.GetDirectoryName( LogFile );
-				if ( !SiteTools.IsStringNullOrEmpty( dir ) && !Directory.Exists( dir ) )
+				if ( !SWDTools.IsStringNullOrEmpty( dir ) && !Directory.Exists( dir ) )
 					Directory.CreateDirectory( dir );
 
 				File.AppendAllText( LogFile, DateTime.Now.ToString( "yyyy-MM-dd HH:mm:ss" ) + " " + prefix + message + Environment.NewLine );

@@ -21,6 +21,7 @@ public class CentralizedServicesClientTests
         Assert.Equal("COMPUTER_OU_NOT_FOUND", client.GetSiteValue(key, "NOSUCHPC"));
         result = client.GetSiteValueResult("NO-SUCH-KEY", "WS001");
         Assert.Equal(("VALUE_SET_NOT_FOUND", "VALUE_SET_NOT_FOUND"), (result.SiteValue, result.ValueName));
-        Assert.Equal("hq-printer", client.GetSiteValueResultByOU(key, "example.local/Sites/HQ/Lab").SiteValue);
+        result = client.GetSiteValueResultByOU(key, "example.local/Sites/HQ/Lab");
+        Assert.Equal(("example.local/Sites/HQ/Lab", "hq-printer", key, "Printer"), (result.ComputerOU, result.SiteValue, result.ValueKey, result.ValueName));
     }
 }

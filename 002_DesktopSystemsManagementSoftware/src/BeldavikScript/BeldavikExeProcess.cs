@@ -15,7 +15,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
 		private bool _waitOnReturn;
 		private ProcessWindowStyle _windowStyle;
 
-		/// <param name="windowStyle">A ShowWindow name: SW_HIDE, SW_SHOWNORMAL, SW_SHOWMINIMIZED or SW_SHOWMAXIMIZED.</param>
+		/// <param name="windowStyle">A ShowWindow name: SW_HIDE or SW_SHOWNORMAL.</param>
 		public BeldavikExeProcess( string file, string arguments, string workingDir, bool waitOnReturn, string windowStyle )
 		{
 			_file = file;
@@ -25,8 +25,6 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
 			switch ( ( windowStyle ?? "" ).ToUpper() )
 			{
 				case "SW_HIDE": _windowStyle = ProcessWindowStyle.Hidden; break;
-				case "SW_SHOWMINIMIZED": _windowStyle = ProcessWindowStyle.Minimized; break;
-				case "SW_SHOWMAXIMIZED": _windowStyle = ProcessWindowStyle.Maximized; break;
 				default: _windowStyle = ProcessWindowStyle.Normal; break;
 			}
 		}

@@ -166,58 +166,6 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript.BELDAVIKW
         }
     }
     
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "2.0.50727.3053")]
-    [System.SerializableAttribute()]
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
-    [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://dsmscript.example/")]
-    public partial class SiteValueResult {
-        
-        private string computerOUField;
-        
-        private string siteValueField;
-        
-        private string valueKeyField;
-        
-        private string valueNameField;
-        
-        public string ComputerOU {
-            get {
-                return this.computerOUField;
-            }
-            set {
-                this.computerOUField = value;
-            }
-        }
-        
-        public string SiteValue {
-            get {
-                return this.siteValueField;
-            }
-            set {
-                this.siteValueField = value;
-            }
-        }
-        
-        public string ValueKey {
-            get {
-                return this.valueKeyField;
-            }
-            set {
-                this.valueKeyField = value;
-            }
-        }
-        
-        public string ValueName {
-            get {
-                return this.valueNameField;
-            }
-            set {
-                this.valueNameField = value;
-            }
-        }
-    }
-    
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "2.0.50727.3053")]
     public delegate void GetSiteValueCompletedEventHandler(object sender, GetSiteValueCompletedEventArgs e);
     
