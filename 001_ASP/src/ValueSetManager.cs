@@ -72,11 +72,11 @@ public static class ValueSetManager
     }
     /// <summary>
     /// Case-insensitive match on the mask, so "OU1" and "ou1" count as the same entry; the mask
-    /// passed in is not trimmed while the stored ones are.
+    /// passed in is trimmed, as the stored ones are.
     /// </summary>
     public static bool SiteValueExists(string ValueKey, string OUMask)
     {
-        return GetSiteValues(ValueKey).Any(v => v.OUMask.Equals(OUMask, StringComparison.OrdinalIgnoreCase));
+        return GetSiteValues(ValueKey).Any(v => v.OUMask.Equals(OUMask.Trim(), StringComparison.OrdinalIgnoreCase));
     }
 
     #endregion

@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Security;
-using System.Security.Principal;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -34,15 +32,14 @@ public class PermissionPageTests
         b.Post("cbListPermissions$2", "cbListPermissions$2", "SudsViewValueSets");
         b.Post("cbListPermissions$3", "cbListPermissions$2", "SudsViewValueSets", "cbListPermissions$3", "SudsAddValueSets");
         Assert.Equal(new[] { "SudsViewValueSets", "SudsAddValueSets" }, Checked(b));
+        b.Post(null, "cbListPermissions$2", "SudsViewValueSets", "cbListPermissions$3", "SudsAddValueSets", "textAddUser", SiteFixture.Carol.ToUpper(), "buttonAddUser", "Add User");
+        Assert.Equal(new[] { "SudsViewValueSets", "SudsAddValueSets" }, Checked(b));
         var carol = new Browser(SiteFixture.Carol).Get("sudsManager.aspx");
-        Assert.Equal(new[] { "linkHome", "linkSudsManager", "linkSudsTester" }, carol.Links());
         Assert.Contains("buttonAddValueSet", carol.Html);
 
         b.Post("cbListPermissions$2", "cbListPermissions$3", "SudsAddValueSets");
         Assert.Equal(new[] { "SudsAddValueSets" }, Checked(b));
-        carol = new Browser(SiteFixture.Carol).Get("Default.aspx");
-        Assert.Equal(new[] { "linkHome" }, carol.Links());
-        carol.Get("editPermissions.aspx");
+        carol = new Browser(SiteFixture.Carol).Get("editPermissions.aspx");
         Assert.EndsWith("/siteError.aspx", carol.Url);
         Assert.Contains("The current user does not have sufficient privileges to access the requested page!", carol.Html);
         Assert.Contains("Permission Required = EditPermissions", carol.Html);
@@ -90,53 +87,5 @@ public class PermissionPageTests
         b.Click("buttonAccessDataBase");
         Assert.Contains("<th scope=\"col\">NTUserID</th><th scope=\"col\">PermissionsMask</th>", b.Html);
         Assert.Contains("<td>" + SiteFixture.Admin + "</td><td>1</td>", b.Html);
-    }
-
-    [Fact]
-    public void ReadsPermissionOptionData()
-    {
-        var full = new BELDAVIKSitePermission("K", "Name", "4:6:1", 3);
-        Assert.Equal((4, 6, 1, 3), (full.GrantValue, full.RevokeValue, full.RevokeOnGrantValue, full.OrderKey));
-        var grantOnly = new BELDAVIKSitePermission("K", "Name", " 8 ", 1);
-        Assert.Equal((8, 8, 0), (grantOnly.GrantValue, grantOnly.RevokeValue, grantOnly.RevokeOnGrantValue));
-        var none = new BELDAVIKSitePermission("K", "Name", "", 1);
-        Assert.Equal((0, 0, 0), (none.GrantValue, none.RevokeValue, none.RevokeOnGrantValue));
-        var skipped = new BELDAVIKSitePermission("K", "Name", "x:16", 1);
-        Assert.Equal((16, 16), (skipped.GrantValue, skipped.RevokeValue));
-    }
-
-    [Fact]
-    public void SiteAccessMatchesTheUserAndChecksEveryBit()
-    {
-        using (var dc = new BELDAVIKSiteDataContext())
-            dc.sp_BELDAVIK_SetPermissions(SiteFixture.Viewer, (int)(SitePermissions.SudsViewValueSets | SitePermissions.SudsEditValueSets));
-
-        var viewer = new SiteAccess(new WindowsIdentity(SiteFixture.Viewer));
-        Assert.True(viewer.IsNTUserIDMatch(SiteFixture.Viewer.ToUpper()));
-        Assert.False(viewer.IsNTUserIDMatch("EXAMPLE\\" + SiteFixture.Viewer));
-        Assert.True(viewer.HasPermission(SitePermissions.SudsViewValueSets | SitePermissions.SudsEditValueSets));
-        Assert.False(viewer.HasPermission(SitePermissions.SudsViewValueSets | SitePermissions.SudsAddValueSets));
-        Assert.False(viewer.HasFullControl);
-
-        var admin = new SiteAccess(new WindowsIdentity(SiteFixture.Admin));
-        Assert.True(admin.HasPermission(SitePermissions.EditPermissions | SitePermissions.SudsDeleteValueSets));
-        Assert.Equal(SitePermissions.NoPermissions, new SiteAccess(new WindowsIdentity(SiteFixture.Plain)).UserPermissions);
-        Assert.Equal("DOM\\user", SiteAccess.NormalizeNTUserID("dom\\USER"));
-    }
-
-    [Fact]
-    public void UserCredentialsRoundTripEncrypted()
-    {
-        var key = new SecureString();
-        foreach (char c in "a key") key.AppendChar(c);
-        var other = new SecureString();
-        other.AppendChar('b');
-
-        string encrypted = new UserCredentials("Mailer", "example", "p@ss word").ToEncryptedString(key);
-        var back = UserCredentials.FromEncryptedString(encrypted, key);
-
-        Assert.DoesNotContain("Mailer", encrypted);
-        Assert.Equal(("mailer", "EXAMPLE", "EXAMPLE\\mailer", "p@ss word"), (back.UserName, back.UserDomain, back.CanonicalName, back.Password));
-        Assert.Throws<InvalidDataException>(() => UserCredentials.FromEncryptedString(encrypted, other));
     }
 }

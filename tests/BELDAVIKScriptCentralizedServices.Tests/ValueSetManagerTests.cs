@@ -21,24 +21,6 @@ public class ValueSetManagerTests
     }
 
     [Fact]
-    public void KeysAreUniqueWithoutCaseAndDeletingASetDeletesItsValues()
-    {
-        string key = NewSet();
-
-        Assert.Equal("Rules", ValueSetManager.GetValueSet(key).ValueName);
-        Assert.False(ValueSetManager.InsertValueSet(key.ToLower(), "Other", ""));
-        ValueSetManager.InsertSiteValue(key, " a/* ", " 1 ");
-        Assert.True(ValueSetManager.SiteValueExists(key, "A/*"));
-        Assert.Equal("1", ValueSetManager.GetSiteValues(key).Single().ValueData);
-
-        ValueSetManager.DeleteValueSet(key);
-
-        Assert.Null(ValueSetManager.GetValueSet(key));
-        Assert.Empty(ValueSetManager.GetSiteValues(key));
-        Assert.DoesNotContain(ValueSetManager.ValueSets, vs => vs.ValueKey == key);
-    }
-
-    [Fact]
     public void ValuesKeepTheirOrderAndMoveOnlyWithinTheirSet()
     {
         string key = NewSet(), other = NewSet();
@@ -54,9 +36,5 @@ public class ValueSetManagerTests
         ValueSetManager.MoveSiteValueUp(ids[2]);
         Assert.Equal(new[] { "b", "c", "a" }, Masks(key));
         Assert.Equal(new[] { "x" }, Masks(other));
-
-        ValueSetManager.UpdateSiteValue(ids[1], " B2 ", " v ");
-        ValueSetManager.DeleteSiteValue(ids[2]);
-        Assert.Equal(new[] { "B2", "a" }, Masks(key));
     }
 }

@@ -27,7 +27,7 @@ public class ValueSetPageTests
         b.Post(null, "textOUMask", "example.local/Sites/HQ/*", "textValue", "hq", "buttonAddSiteValue", "Add Value");
         Assert.Equal("Value Added Succesfully!", b.Text("labelAddResult"));
         b.Post(null, "textOUMask", "example.local/*", "textValue", "any", "buttonAddSiteValue", "Add Value");
-        b.Post(null, "textOUMask", "EXAMPLE.LOCAL/*", "textValue", "again", "buttonAddSiteValue", "Add Value");
+        b.Post(null, "textOUMask", "EXAMPLE.LOCAL/* ", "textValue", "again", "buttonAddSiteValue", "Add Value");
         Assert.Equal("Unable To Add Value - OU Mask Already Exists!", b.Text("labelAddResult"));
         Assert.Equal(new[] { "example.local/Sites/HQ/*=hq", "example.local/*=any" }, Values(b));
 

@@ -3,23 +3,27 @@
 -- keep their case). Functions stand for the stored procedures; those without rows return 0.
 CREATE SCHEMA beldavik;
 
+-- Value keys, OU masks and user names compare without case, as under SQL Server's default
+-- collation; they keep the case they were typed in.
+CREATE COLLATION beldavik.nocase (provider = icu, locale = 'und-u-ks-level2', deterministic = false);
+
 CREATE TABLE beldavik."tb_SUDS_ValueSets" (
-    "ValueKey" varchar(50) PRIMARY KEY,
+    "ValueKey" varchar(50) COLLATE beldavik.nocase PRIMARY KEY,
     "ValueName" varchar(100) NOT NULL,
     "ValueDescription" varchar(4000) NOT NULL
 );
 
 CREATE TABLE beldavik."tb_SUDS_Values" (
     "ValueID" serial UNIQUE,
-    "ValueKey" varchar(50) NOT NULL REFERENCES beldavik."tb_SUDS_ValueSets",
-    "OUMask" varchar(100) NOT NULL,
+    "ValueKey" varchar(50) COLLATE beldavik.nocase NOT NULL REFERENCES beldavik."tb_SUDS_ValueSets",
+    "OUMask" varchar(100) COLLATE beldavik.nocase NOT NULL,
     "ValueData" varchar(1000) NOT NULL,
     "OrderKey" int NOT NULL,
     PRIMARY KEY ("ValueKey", "OUMask")
 );
 
 CREATE TABLE beldavik."tb_BELDAVIK_SitePermissions" (
-    "NTUserID" varchar(50) PRIMARY KEY,
+    "NTUserID" varchar(50) COLLATE beldavik.nocase PRIMARY KEY,
     "PermissionsMask" int NOT NULL
 );
 
