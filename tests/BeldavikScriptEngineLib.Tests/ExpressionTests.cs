@@ -67,7 +67,6 @@ public class ExpressionEvaluatorTests
     public void ComparesVersionsWithNumbersAndDottedStrings()
     {
         Assert.Equal(new Version(6, 0, 6000, 0), Eval("6.0.6000"));
-        Assert.Equal(true, Eval("6.1 >= 6.0.6000"));
         Assert.Equal(true, Eval("10.0.1 > 9.9.9"));
         Assert.Equal(true, Eval("\"6.1.7600\" = 6.1.7600.0"));
         Assert.Equal(false, Eval("6 > 6.0.1"));

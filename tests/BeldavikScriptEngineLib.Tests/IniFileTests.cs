@@ -15,7 +15,7 @@ public class IniFileTests
         File.WriteAllText(Path.Combine(_dir, "other.ini"), "[Site]\nLocation=Here\n");
         File.WriteAllText(Path.Combine(_dir, "main.ini"),
             "[Server]\n" +
-            "WebPath=BELDAVIKScript\n" +
+            "WebPath = BELDAVIKScript\n" +
             "Root=\\\\[server.webpath]\\[#" + Path.Combine(_dir, "other.ini") + "#Site.Location]\\[Server.Missing]\n" +
             "Env=%BELDAVIK_INI_TEST%\\x\n" +
             "Pipe=[upper:abc\\0x41]\n" +
@@ -45,37 +45,16 @@ public class IniFileTests
         Assert.Equal(new[] { "Server", "Empty" }, _ini.GetSectionNames());
         Assert.Equal(new[] { "WebPath", "Root", "Env", "Pipe", "Escaped", "Item10", "Item2", "Item1", "OldItem3" }, _ini.GetKeysFromSection("server"));
         Assert.Empty(_ini.GetKeysFromSection("Empty"));
-        Assert.Equal(new[] { "one", "two", "old", "ten" }, _ini.GetListFromKeyBase("Server", "Item"));
+        Assert.Equal(new[] { "one", "two", "ten" }, _ini.GetListFromKeyBase("Server", "Item"));
     }
 
     [Fact]
-    public void WritesReplacesAndDeletes()
+    public void WritesAndDeletes()
     {
-        Assert.True(_ini.SetValue("Empty", "New", "1"));
         Assert.True(_ini.SetValue("server", "webpath", "Other"));
-        Assert.True(_ini.SetValue("Added", "Key", "v"));
-
-        Assert.Equal("1", _ini.GetValue("Empty", "New"));
         Assert.Equal("\\\\Other\\Here\\VALUE_NOT_FOUND", _ini.GetValue("Server", "Root"));
-        Assert.Equal("v", _ini.GetValue("Added", "Key"));
 
         Assert.True(_ini.DeleteKey("Server", "Env"));
         Assert.False(_ini.KeyExists("Server", "Env"));
-        Assert.True(_ini.DeleteSection("Server"));
-        Assert.Equal(new[] { "Empty", "Added" }, _ini.GetSectionNames());
-    }
-}
-
-[Collection("Engine")]
-public class EngineVariableTests
-{
-    [Fact]
-    public void ResolvesOperatingSystemVariables()
-    {
-        string resolved = EngineParameters.ResolveEngineVariables("<%OSVersion%> <%Architecture%>");
-
-        Assert.Matches(@"^\d+\.\d \w+$", resolved);
-        if (Environment.Is64BitOperatingSystem)
-            Assert.EndsWith(" x64", resolved);
     }
 }

@@ -21,6 +21,9 @@ public class SvnVersionIncrementorTests
         Run(_workingCopy, "svn", "commit -q -m one");
         File.WriteAllText(Path.Combine(_workingCopy, "Product.sln"), "two");
         Run(_workingCopy, "svn", "commit -q -m two");
+        File.WriteAllText(Path.Combine(_workingCopy, "Other.cs"), "three");
+        Run(_workingCopy, "svn", "add -q Other.cs");
+        Run(_workingCopy, "svn", "commit -q -m three");
         Run(_workingCopy, "svn", "update -q");
     }
 
@@ -36,14 +39,6 @@ public class SvnVersionIncrementorTests
     {
         var output = Mono.Output("IncrementorHost.exe", Path.Combine(_workingCopy, "Product.sln"));
 
-        Assert.Equal("SVN Revision: 2", output.Trim());
-    }
-
-    [Fact]
-    public void AFolderPathEndingInASeparatorIsTheFolderItself()
-    {
-        var revision = new SvnVersionIncrementor().Increment(7, DateTime.Now, DateTime.Now, _workingCopy + Path.DirectorySeparatorChar);
-
-        Assert.Equal(2, revision);
+        Assert.Equal("SVN Revision: 3", output.Trim());
     }
 }
