@@ -147,7 +147,6 @@ static uint32_t copy_value(char *out, uint32_t size, const char *value)
     char *copy = strdup(value ? value : ""), *v = trim(copy);
     size_t len = strlen(v);
     if (len >= 2 && (v[0] == '"' || v[0] == '\'') && v[len - 1] == v[0]) { v[len - 1] = 0; v++; len -= 2; }
-    if (size == 0) { free(copy); return 0; }
     if (len > size - 1) len = size - 1;
     memcpy(out, v, len);
     out[len] = 0;

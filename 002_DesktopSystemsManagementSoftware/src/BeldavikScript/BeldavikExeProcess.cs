@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using SWDTools = SiteTools;
 
 namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
 {
@@ -22,11 +23,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
 			_arguments = arguments;
 			_workingDir = workingDir;
 			_waitOnReturn = waitOnReturn;
-			switch ( ( windowStyle ?? "" ).ToUpper() )
-			{
-				case "SW_HIDE": _windowStyle = ProcessWindowStyle.Hidden; break;
-				default: _windowStyle = ProcessWindowStyle.Normal; break;
-			}
+			_windowStyle = SWDTools.StringsEqual( windowStyle, "SW_HIDE" ) ? ProcessWindowStyle.Hidden : ProcessWindowStyle.Normal;
 		}
 
 		/// <summary>
