@@ -68,7 +68,7 @@ namespace ConsoleApplication1
                             }
 
                             // Copy the hex file to the binary directory and archive directory
-                            var SourceHex = BasePath + "\\dist\\release\\production\\" + "BraviVelOrbit.X.production.hex";
+                            var SourceHex = BasePath + "..\\dist\\release\\production\\" + "BraviVelOrbit.X.production.hex";
                             if (!File.Exists(SourceHex))
                             {
                                 // No firmware image means nothing to publish; exits with success

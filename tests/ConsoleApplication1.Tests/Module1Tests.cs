@@ -38,7 +38,7 @@ public class Module1Tests
     [Fact]
     public void PostArchivesSourcesAndPublishesTheHexFileOnce()
     {
-        var production = Path.Combine(_firmware, "tools", "dist", "release", "production");
+        var production = Path.Combine(_firmware, "dist", "release", "production");
         Directory.CreateDirectory(production);
         File.WriteAllText(Path.Combine(_firmware, "main.c"), "int main;");
         File.WriteAllText(Path.Combine(production, "BraviVelOrbit.X.production.hex"), ":00000001FF");
