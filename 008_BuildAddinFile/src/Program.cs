@@ -118,25 +118,25 @@ namespace BuildAddinFile
                 }
 
                 // The option letter is read from the second character only, so the leading
-                // character and the colon are never checked. The value always starts at index 3:
-                // "/a:MyAddin.dll" gives "MyAddin.dll". A repeated option overwrites the earlier
-                // value.
+                // character and the colon are never checked. The value starts at index 3:
+                // "/a:MyAddin.dll" gives "MyAddin.dll", and "/a" alone an empty value. A repeated
+                // option overwrites the earlier value.
                 switch (s[1])
                 {
                     case 'a':
-                        this.AddinAssemblyPath = s.Substring(3);
+                        this.AddinAssemblyPath = s.Substring(Math.Min(3, s.Length));
                         break;
                     case 'F':
-                        this.FriendlyName = s.Substring(3);
+                        this.FriendlyName = s.Substring(Math.Min(3, s.Length));
                         break;
                     case 'f':
-                        this.AddinFilename = s.Substring(3);
+                        this.AddinFilename = s.Substring(Math.Min(3, s.Length));
                         break;
                     case 'c':
-                        this.ClassName = s.Substring(3);
+                        this.ClassName = s.Substring(Math.Min(3, s.Length));
                         break;
                     case 'd':
-                        this.Description = s.Substring(3);
+                        this.Description = s.Substring(Math.Min(3, s.Length));
                         break;
                     case '?':
                     case 'h':

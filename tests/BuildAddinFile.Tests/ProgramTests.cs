@@ -51,5 +51,6 @@ public class ProgramTests
         Assert.Equal(1, run.ExitCode);
         Assert.Contains("/a:assembly", run.Output);
         Assert.Contains("Assembly file not set or file doesn't exists.", run.Output);
+        Assert.Contains("Assembly file not set or file doesn't exists.", Mono.Output("BuildAddinFile.exe", "/a"));
     }
 }
