@@ -17,14 +17,15 @@ namespace GalriVo.SvnVersionIncrementor {
         /// by the revision, never incremented.
         /// </summary>
         public override int Increment(int value, DateTime buildStart, DateTime projectStart, string solutionFilePath) {
-            return GetCurrentSVNRevision(solutionFilePath);
+            return GetCurrentSVNRevision(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(solutionFilePath)));
         }
 
         private int GetCurrentSVNRevision(string svnPath) {
             int svnRev = 0;
-            SvnClient client = new SvnClient();
+            using SvnClient client = new SvnClient();
             SvnInfoEventArgs svnInfo;
-            // The solution file path is the target, so its last-commit revision is reported.
+            // The solution's folder is the target, so the last commit in the project's directory is
+            // reported.
             client.GetInfo(SvnPathTarget.FromString(svnPath), out svnInfo);
             // LastChangeRevision is a long; the cast to int wraps silently for revisions above
             // int.MaxValue.

@@ -46,7 +46,7 @@ namespace GalriVo.SvnVersionIncrementor
 
         private int GetCurrentSVNRevision(string svnPath)
         {
-            SharpSvn.SvnClient client = new SharpSvn.SvnClient();
+            using SharpSvn.SvnClient client = new SharpSvn.SvnClient();
             SharpSvn.SvnInfoEventArgs args = null;
             client.GetInfo(SharpSvn.SvnPathTarget.FromString(svnPath), out args);
             

@@ -22,8 +22,13 @@ namespace SharpSvn
         public long LastChangeRevision { get; internal set; }
     }
 
-    public class SvnClient
+    public class SvnClient : IDisposable
     {
+        /// <summary>Each call runs its own svn process, so there is nothing to release.</summary>
+        public void Dispose()
+        {
+        }
+
         /// <summary>Runs "svn info" on the target; throws when svn can't tell.</summary>
         public bool GetInfo(SvnPathTarget target, out SvnInfoEventArgs info)
         {
