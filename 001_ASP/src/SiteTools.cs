@@ -806,7 +806,7 @@ public static class SiteTools
 
     /// <summary>
     /// This method returns the value of a public static property named by its full name "Namespace.Class.Property".  The class is
-    /// looked up in every loaded assembly.  An unknown class or property throws an ArgumentException.
+    /// looked up in every loaded assembly.  An unknown class or property gives null.
     /// </summary>
     public static object GetPropertyFromObjectString(string fullPropertyName)
     {
@@ -822,7 +822,7 @@ public static class SiteTools
                 return pi.GetValue(null, null);
         }
 
-        throw new ArgumentException(String.Format("The static property \"{0}\" could not be found.", fullPropertyName));
+        return null;
     }
 
     public static string GetSecureStringValue(SecureString ss)

@@ -46,9 +46,8 @@ namespace DesktopSystemsManagement.SoftwareDistribution
 		/// <param name="iv"></param>
 		public static void WriteObjectToEncryptedFile (object obj, string file, string key, string iv)
 		{
-			//Create a BinaryFormatter instance and a FileStream instance
+			//Create a BinaryFormatter instance
 			BinaryFormatter binary_output = new BinaryFormatter ();
-			FileStream stream = new FileStream (file, FileMode.Create, FileAccess.Write, FileShare.None);
 
 			//Set the assembly format to ignore version-info in serialization/deserialization process
 			binary_output.AssemblyFormat = System.Runtime.Serialization.Formatters.FormatterAssemblyStyle.Simple;
@@ -57,7 +56,10 @@ namespace DesktopSystemsManagement.SoftwareDistribution
 			byte[] Key = System.Text.Encoding.ASCII.GetBytes (key);
 			byte[] IV = System.Text.Encoding.ASCII.GetBytes (iv);
 			RijndaelManaged myRijndael = new RijndaelManaged ();
-			CryptoStream encryptionStream = new CryptoStream (stream, myRijndael.CreateEncryptor (Key, IV), CryptoStreamMode.Write);
+			ICryptoTransform transform = myRijndael.CreateEncryptor (Key, IV);
+			//Open the file stream once the key and IV are taken, so a bad one neither empties the file nor leaves it open
+			FileStream stream = new FileStream (file, FileMode.Create, FileAccess.Write, FileShare.None);
+			CryptoStream encryptionStream = new CryptoStream (stream, transform, CryptoStreamMode.Write);
 
 			try
 			{
@@ -110,9 +112,8 @@ namespace DesktopSystemsManagement.SoftwareDistribution
 		/// <param name="iv"></param>
 		public static object ReadEncryptedFileToObject (string file, string key, string iv)
 		{
-			//Create a BinaryFormatter instance and a FileStream instance
+			//Create a BinaryFormatter instance
 			BinaryFormatter binary_input = new BinaryFormatter ();
-			FileStream stream = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.Read);
 			
 			//Set the assembly format to ignore version-info in serialization/deserialization process
 			binary_input.AssemblyFormat = System.Runtime.Serialization.Formatters.FormatterAssemblyStyle.Simple;
@@ -121,7 +122,10 @@ namespace DesktopSystemsManagement.SoftwareDistribution
 			byte[] Key = System.Text.Encoding.ASCII.GetBytes (key);
 			byte[] IV = System.Text.Encoding.ASCII.GetBytes (iv);
 			RijndaelManaged myRijndael = new RijndaelManaged ();
-			CryptoStream decryptionStream = new CryptoStream (stream, myRijndael.CreateDecryptor (Key, IV), CryptoStreamMode.Read);
+			ICryptoTransform transform = myRijndael.CreateDecryptor (Key, IV);
+			//Open the file stream once the key and IV are taken, so a bad one leaves no file open
+			FileStream stream = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.Read);
+			CryptoStream decryptionStream = new CryptoStream (stream, transform, CryptoStreamMode.Read);
 
 			object obj;
 			try

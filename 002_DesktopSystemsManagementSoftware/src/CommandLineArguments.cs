@@ -151,9 +151,9 @@ namespace DesktopSystemsManagement.SoftwareDistribution
 			{
 				string arg = args[i];
 
-				// The prefix test runs before the '=' test, so "-a=b" becomes the switch "a=b"
-				// rather than a value. Arguments with neither a prefix nor '=' are dropped.
-				if(arg.StartsWith("-") || arg.StartsWith("/"))
+				// An argument with '=' is a value with or without a prefix, so "-a=b" gives key "a"
+				// and value "b". Arguments with neither a prefix nor '=' are dropped.
+				if((arg.StartsWith("-") || arg.StartsWith("/")) && arg.IndexOf("=") == -1)
 				{
 					arg = arg.Remove(0, 1);
 
@@ -163,7 +163,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution
 				{
 					// The limit of 2 keeps later '=' in the value: "a=b=c" gives key "a" and value
 					// "b=c".
-					string[] keyvalue = arg.Split(new char[]{'='}, 2);
+					string[] keyvalue = arg.TrimStart('-', '/').Split(new char[]{'='}, 2);
                     
 					if(keyvalue.Length == 2)
 					{

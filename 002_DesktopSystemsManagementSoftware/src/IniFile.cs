@@ -104,6 +104,16 @@ namespace DesktopSystemsManagement.SoftwareDistribution
 
 
 
+        /// <summary>
+        /// The references being resolved on this thread, as "file|Section.Key", so a cycle of
+        /// references ends instead of recursing without end.
+        /// </summary>
+        [ThreadStatic]
+
+        private static HashSet<string> _resolving;
+
+
+
         public static void RegisterPipeProcessor(string tag, IniPipeProcessorProc proc)
 
         {
@@ -686,9 +696,35 @@ namespace DesktopSystemsManagement.SoftwareDistribution
                         refSection = bracketRef.Split(new char[] { '.' }, 2);
 
                         // Referenced values are resolved recursively with resolution on, whatever
-                        // this call's resolve flag. A missing reference inserts VALUE_NOT_FOUND as
-                        // text.
-                        strVal = GetValue(refSection[0], refSection[1], searchFile2, true, ValueNotFound);
+                        // this call's resolve flag. A missing reference, or one back to a value
+                        // still being resolved, inserts VALUE_NOT_FOUND as text.
+                        string refId = searchFile2 + "|" + bracketRef;
+
+                        if (_resolving == null)
+
+                            _resolving = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+
+                        if (!_resolving.Add(refId))
+
+                            strVal = ValueNotFound;
+
+                        else
+
+                            try
+
+                            {
+
+                                strVal = GetValue(refSection[0], refSection[1], searchFile2, true, ValueNotFound);
+
+                            }
+
+                            finally
+
+                            {
+
+                                _resolving.Remove(refId);
+
+                            }
 
                     }
 
@@ -1294,7 +1330,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution
 
                 {
 
-                    break;
+                    return fullPath;
 
                 }
 
@@ -1302,7 +1338,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution
 
 
 
-            return fullPath;
+            return null;
 
         }
 

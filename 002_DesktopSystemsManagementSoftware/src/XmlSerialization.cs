@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using System.Xml.Serialization;
@@ -15,6 +16,26 @@ namespace DesktopSystemsManagement.SoftwareDistribution
 	/// </summary>
 	public class XmlSerialization
 	{
+		private static Dictionary<string, XmlSerializer> _serializers = new Dictionary<string, XmlSerializer> ();
+
+		/// <summary>
+		/// A serializer made with extra types builds a new assembly each time, so one is kept for each
+		/// type and set of extra types
+		/// </summary>
+		private static XmlSerializer GetSerializer (Type objectType, Type[] extraTypes)
+		{
+			string key = objectType.AssemblyQualifiedName;
+			foreach (Type t in extraTypes)
+				key += "|" + t.AssemblyQualifiedName;
+			lock (_serializers)
+			{
+				XmlSerializer ser;
+				if (!_serializers.TryGetValue (key, out ser))
+					_serializers[key] = ser = new XmlSerializer (objectType, extraTypes);
+				return ser;
+			}
+		}
+
 		#region Public Methods for File-Based Serialization
 		/// <summary>
 		/// Static method to deserialize an object of the type specified from an XML string
@@ -30,7 +51,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution
 			if (extraTypes == null || extraTypes.Length == 0)
 				ser = new XmlSerializer (objectType);
 			else
-				ser = new XmlSerializer (objectType, extraTypes);
+				ser = GetSerializer (objectType, extraTypes);
 				
 			FileStream stream = new FileStream(@file, FileMode.Open, FileAccess.Read, FileShare.Read);
 			try
@@ -61,7 +82,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution
 			if (extraTypes == null || extraTypes.Length == 0)
 				ser = new XmlSerializer (objectType);
 			else
-				ser = new XmlSerializer (objectType, extraTypes);
+				ser = GetSerializer (objectType, extraTypes);
 				
 			FileStream stream = new FileStream(@file, FileMode.Create, FileAccess.Write, FileShare.Read);
 			try
@@ -94,17 +115,18 @@ namespace DesktopSystemsManagement.SoftwareDistribution
 				)
 				ser = new XmlSerializer (objectType);
 			else
-				ser = new XmlSerializer (objectType, extraTypes);
+				ser = GetSerializer (objectType, extraTypes);
 
-			//Open the file stream
-			FileStream stream = new FileStream(@file, FileMode.Open, FileAccess.Read, FileShare.Read);
 				
 			//Parse the key and IV into arrays
 			System.Text.ASCIIEncoding encoding = new ASCIIEncoding();
 			byte[] Key = encoding.GetBytes (key);
 			byte[] IV = encoding.GetBytes (iv);
 			RijndaelManaged myRijndael = new RijndaelManaged ();
-			CryptoStream decryptionStream = new CryptoStream (stream, myRijndael.CreateDecryptor (Key, IV), CryptoStreamMode.Read);
+			ICryptoTransform transform = myRijndael.CreateDecryptor (Key, IV);
+			//Open the file stream once the key and IV are taken, so a bad one leaves no file open
+			FileStream stream = new FileStream(@file, FileMode.Open, FileAccess.Read, FileShare.Read);
+			CryptoStream decryptionStream = new CryptoStream (stream, transform, CryptoStreamMode.Read);
 			try
 			{
 				object deserialized_object = ser.Deserialize (decryptionStream);
@@ -136,17 +158,18 @@ namespace DesktopSystemsManagement.SoftwareDistribution
 			if (extraTypes == null || extraTypes.Length == 0)
 				ser = new XmlSerializer (objectType);
 			else
-				ser = new XmlSerializer (objectType, extraTypes);
+				ser = GetSerializer (objectType, extraTypes);
 
-			//Open the file stream
-			FileStream stream = new FileStream (@file, FileMode.Create, FileAccess.Write, FileShare.Read);
 				
 			//Parse the key and IV into arrays
 			System.Text.ASCIIEncoding encoding = new ASCIIEncoding ();
 			byte[] Key = encoding.GetBytes (key);
 			byte[] IV = encoding.GetBytes (iv);
 			RijndaelManaged myRijndael = new RijndaelManaged ();
-			CryptoStream encryptionStream = new CryptoStream (stream, myRijndael.CreateEncryptor (Key, IV), CryptoStreamMode.Write);
+			ICryptoTransform transform = myRijndael.CreateEncryptor (Key, IV);
+			//Open the file stream once the key and IV are taken, so a bad one neither empties the file nor leaves it open
+			FileStream stream = new FileStream (@file, FileMode.Create, FileAccess.Write, FileShare.Read);
+			CryptoStream encryptionStream = new CryptoStream (stream, transform, CryptoStreamMode.Write);
 			try
 			{
 				ser.Serialize (encryptionStream, obj);			
@@ -175,7 +198,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution
 			if (extraTypes == null || extraTypes.Length == 0)
 				ser = new XmlSerializer (objectType);
 			else
-				ser = new XmlSerializer (objectType, extraTypes);
+				ser = GetSerializer (objectType, extraTypes);
 
 			//Create a string reader
 			StringReader reader = new StringReader (xmlData);
@@ -207,7 +230,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution
 		/// <returns>Return the deserialized object instance</returns>
 		public static object ReadXmlByteArrayToObject (Type objectType, Type[] extraTypes, byte[] xmlData)
 		{
-			return ReadXmlStringToObject (objectType, extraTypes, Encoding.ASCII.GetString (xmlData));
+			return ReadXmlStringToObject (objectType, extraTypes, Encoding.UTF8.GetString (xmlData));
 		}
 
 		/// <summary>
@@ -224,7 +247,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution
 			if (extraTypes == null || extraTypes.Length == 0)
 				ser = new XmlSerializer (objectType);
 			else
-				ser = new XmlSerializer (objectType, extraTypes);
+				ser = GetSerializer (objectType, extraTypes);
 
 			//Create an instance of the StringWriter to write the string
 			StringWriter writer = new StringWriter ();
@@ -259,7 +282,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution
 		/// <returns>Return the serialized XML byte array</returns>
 		public static byte[] WriteObjectToXmlByteArray (object obj, Type objectType, Type[] extraTypes)
 		{
-			return Encoding.ASCII.GetBytes (XmlSerialization.WriteObjectToXmlString (obj, objectType, extraTypes));
+			return Encoding.UTF8.GetBytes (XmlSerialization.WriteObjectToXmlString (obj, objectType, extraTypes));
 		}
 
 		/// <summary>
@@ -279,7 +302,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution
 			if (extraTypes == null || extraTypes.Length == 0) 
 				ser = new XmlSerializer (objectType);
 			else 
-				ser = new XmlSerializer (objectType, extraTypes);
+				ser = GetSerializer (objectType, extraTypes);
 		
 			//Create a new memory stream to read data from
 			System.Text.ASCIIEncoding encoding = new ASCIIEncoding ();
@@ -320,7 +343,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution
 			if (extraTypes == null || extraTypes.Length == 0) 
 				ser = new XmlSerializer (objectType);
 			else 
-				ser = new XmlSerializer (objectType, extraTypes);
+				ser = GetSerializer (objectType, extraTypes);
 
 			//Create a new memory stream to write data to
 			System.Text.ASCIIEncoding encoding = new ASCIIEncoding ();

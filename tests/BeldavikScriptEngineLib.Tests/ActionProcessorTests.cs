@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading;
 using DesktopSystemsManagement.SoftwareDistribution;
 using DesktopSystemsManagement.SoftwareDistribution.BeldavikScript;
 using Microsoft.Win32;
@@ -131,11 +133,11 @@ public class ActionProcessorTests
     [Fact]
     public void ProfileDirectivesRunOnceForEachProfile()
     {
-        foreach (var user in new[] { "alice", "bob" })
+        for (int i = 1; i <= 100; i++)
         {
-            string dir = Path.Combine(_engine.Dir, "Users", user);
+            string dir = Path.Combine(_engine.Dir, "Users", i == 1 ? "alice" : i == 2 ? "bob" : "user" + i);
             Directory.CreateDirectory(dir);
-            Registry.SetValue(ProfilesProcessor.ProfileListKey + @"\S-1-5-21-100-200-300-" + (user == "alice" ? "1001" : "1002"), "ProfileImagePath", dir);
+            Registry.SetValue(ProfilesProcessor.ProfileListKey + @"\S-1-5-21-100-200-300-" + (1000 + i), "ProfileImagePath", dir);
         }
         var action = BeldavikActionProcessor.CreateFromSection("Profiles");
 
@@ -144,8 +146,7 @@ public class ActionProcessorTests
         Assert.Equal("for alice", File.ReadAllText(Path.Combine(_engine.Dir, "Users", "alice", "note.txt")));
         Assert.Equal("for bob", File.ReadAllText(Path.Combine(_engine.Dir, "Users", "bob", "note.txt")));
         var actions = SiteTools.RegGetRegistryKey(SiteTools.JoinPath(EngineParameters.CurrentSessionRegKeyPath, "Actions"), false).GetSubKeyNames();
-        Assert.Contains(action.ActionIDName.ToLower() + ".01", actions.Select(a => a.ToLower()));
-        Assert.Contains(action.ActionIDName.ToLower() + ".02", actions.Select(a => a.ToLower()));
+        Assert.Equal(100, actions.Count(a => a.StartsWith(action.ActionIDName + ".", StringComparison.OrdinalIgnoreCase)));
     }
 }
 
@@ -162,6 +163,11 @@ public class EngineParametersTests
         Assert.Equal(session, Registry.GetValue(EngineParameters.EngineRegMachineKeyPath, "LastSessionID", null));
         Assert.Equal("Session " + session + " of 0F1E2D3C-4B5A-6978-8796-A5B4C3D2E1F0 r7",
             EngineParameters.ResolveEngineVariables("Session <%SessionID%> of <%ScriptID%> r<%ScriptRevision%>"));
+        Registry.SetValue(EngineParameters.EngineRegMachineKeyPath + @"\WinVersionNames", OperatingSystemData.OSVersion.ToString("0.0", CultureInfo.InvariantCulture), "Test OS");
+        var culture = Thread.CurrentThread.CurrentCulture;
+        Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+        try { Assert.Equal("Test OS", EngineParameters.ResolveEngineVariables("<%OperatingSystem%>")); }
+        finally { Thread.CurrentThread.CurrentCulture = culture; }
 
         EngineParameters.SetResumeRunKey();
         var run = (string)Registry.GetValue(EngineParameters.WindowsRunKey, "ResumeBELDAVIKScript" + session, null);

@@ -13,13 +13,13 @@ public class CommandLineArgumentsTests
 
         var args = new CommandLineArguments("script=\"C:\\x y\\s.beldavik\" -R /sms Name=a=b -x=1 loose");
 
-        Assert.Equal(new[] { "Name", "script" }, args.GetValueNames());
+        Assert.Equal(new[] { "Name", "script", "x" }, args.GetValueNames());
         Assert.Equal("C:\\x y\\s.beldavik", args.GetValue("SCRIPT"));
         Assert.Equal("a=b", args.GetValue("name"));
         Assert.Equal("", args.GetValue("missing"));
         Assert.True(args.GetSwitch("r"));
         Assert.True(args.GetSwitch("SMS"));
-        Assert.True(args.GetSwitch("x=1"));
+        Assert.Equal("1", args.GetValue("x"));
         Assert.False(args.GetSwitch("loose"));
     }
 }
@@ -63,6 +63,10 @@ public class SerializationTests
         var xml = XmlSerialization.WriteObjectToXmlString(Action(), typeof(BeldavikScriptAction), null);
         Assert.Contains("<Name>Copy</Name>", xml);
         AssertSame((BeldavikScriptAction)XmlSerialization.ReadXmlStringToObject(typeof(BeldavikScriptAction), null, xml));
+        var accented = Action();
+        accented.SourceFile = "Kopie für Zürich.exe";
+        var bytes = XmlSerialization.WriteObjectToXmlByteArray(accented, typeof(BeldavikScriptAction), null);
+        Assert.Equal("Kopie für Zürich.exe", ((BeldavikScriptAction)XmlSerialization.ReadXmlByteArrayToObject(typeof(BeldavikScriptAction), null, bytes)).SourceFile);
 
         var encrypted = XmlSerialization.WriteObjectToEncryptedXmlByteArray(Action(), typeof(BeldavikScriptAction), null, Key, IV);
         Assert.DoesNotContain("Copy", System.Text.Encoding.ASCII.GetString(encrypted));

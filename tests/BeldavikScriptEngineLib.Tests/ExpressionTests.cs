@@ -19,7 +19,7 @@ public class ExpressionTranslatorTests
     [Fact]
     public void MapsKeywordsAndQuotesBareWords()
     {
-        Assert.Equal("TRUE || FALSE & 1 ^ 2 BITOR 3", Tokens("yes OR no BITAND 1 BITXOR 2 bitor 3"));
+        Assert.Equal("TRUE || FALSE & 1 ^ 2 | 3", Tokens("yes OR no BITAND 1 BITXOR 2 bitor 3"));
         Assert.Equal("\"file.txt\" == \"two words\" != 1.2.3", Tokens("file.txt = \"two words\" <> 1.2.3"));
         Assert.Equal("( 1 ) && ( 2 )", Tokens("(1) AND (2)"));
     }

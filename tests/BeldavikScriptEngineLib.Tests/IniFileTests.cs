@@ -12,7 +12,7 @@ public class IniFileTests
     public IniFileTests()
     {
         Directory.CreateDirectory(_dir);
-        File.WriteAllText(Path.Combine(_dir, "other.ini"), "[Site]\nLocation=Here\n");
+        File.WriteAllText(Path.Combine(_dir, "other.ini"), "[Site]\nLocation=Here\nPing=[Site.Pong]\nPong=[site.ping]\n");
         File.WriteAllText(Path.Combine(_dir, "main.ini"),
             "[Server]\n" +
             "WebPath = BELDAVIKScript\n" +
@@ -36,7 +36,10 @@ public class IniFileTests
         Assert.Equal("upper=ABCA", _ini.GetValue("Server", "Pipe"));
         Assert.Equal("aAb \\0x42", _ini.GetValue("Server", "Escaped"));
         Assert.Equal("fallback", _ini.GetValue("Server", "Nothing", "fallback"));
+        Assert.Equal("VALUE_NOT_FOUND", IniFile.GetValue("Site", "Ping", Path.Combine(_dir, "other.ini"), true, "x"));
+        Environment.SetEnvironmentVariable("SYSTEMROOT", _dir);
         Assert.Equal(IniFile.FileNotFound, IniFile.GetValue("Server", "WebPath", Path.Combine(_dir, "none.ini"), true, "x"));
+        Environment.SetEnvironmentVariable("SYSTEMROOT", null);
     }
 
     [Fact]

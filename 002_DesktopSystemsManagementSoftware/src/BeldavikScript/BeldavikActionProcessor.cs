@@ -31,8 +31,8 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
         public string ActionIDName
         {
             // Pads the ID to four digits by adding 10000 and dropping the leading "1": ID 7 gives
-            // "10007", then "ACTION-0007". A per-profile sub-action ID of 7.03 gives
-            // "ACTION-0007.03". IDs of 10000 or more keep a leading digit and no longer pad.
+            // "10007", then "ACTION-0007". A per-profile sub-action ID of 7.0003 gives
+            // "ACTION-0007.0003". IDs of 10000 or more keep a leading digit and no longer pad.
             get { return "ACTION-" + ((_ActionID + 10000).ToString() as string).Remove(0, 1); }
         }
 
@@ -357,7 +357,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
                     case BeldavikProfileProcParams.ProfileProcValueCategory.RegistryValue:
                         if (ppParams.ValueParameters.Length < 2) throw new BeldavikScriptFailureException("Missing value parameter for profile processing mode: RegistryValue");
                         
-                        value = Registry.GetValue(SWDTools.JoinPath(userkey, ppParams.ValueParameters[0]), ppParams.ValueParameters[1], REG_VALUE_NOT_FOUND).ToString();
+                        value = (Registry.GetValue(SWDTools.JoinPath(userkey, ppParams.ValueParameters[0]), ppParams.ValueParameters[1], REG_VALUE_NOT_FOUND) ?? REG_VALUE_NOT_FOUND).ToString();
                         this.LogFormat("RegistryValue: {0}, {1} = \"{2}\"", ppParams.ValueParameters[0], ppParams.ValueParameters[1], value);
                         if (value == REG_VALUE_NOT_FOUND || SWDTools.IsStringNullOrEmpty(value))
                         {
@@ -368,7 +368,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
 
                     case BeldavikProfileProcParams.ProfileProcValueCategory.Environment:
                          if (ppParams.ValueParameters.Length < 1) throw new BeldavikScriptFailureException("Missing value parameter for profile processing mode: Environment");
-	                    value = Registry.GetValue(SWDTools.JoinPath(userkey,@"Environment"), ppParams.ValueParameters[0], REG_VALUE_NOT_FOUND).ToString();
+	                    value = (Registry.GetValue(SWDTools.JoinPath(userkey,@"Environment"), ppParams.ValueParameters[0], REG_VALUE_NOT_FOUND) ?? REG_VALUE_NOT_FOUND).ToString();
                         this.LogFormat("Environment: {0} = \"{1}\"",ppParams.ValueParameters[0],value);
                         if (value == REG_VALUE_NOT_FOUND || SWDTools.IsStringNullOrEmpty(value))
                         {
@@ -484,8 +484,8 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
             // Recurse to complete action processing for this profile
             this.Log(0, "Begin Action Processing for Profile: " + ntid);
             // Each profile gets its own sub-action ID, so its values sit under a separate registry
-            // key. The third profile processed for action 7 gets 7 + 3 * 0.01 = 7.03.
-            BeldavikActionProcessor dsap = new BeldavikActionProcessor(this._ActionID + (smackCount * 0.01), pp);
+            // key. The third profile processed for action 7 gets 7 + 3 * 0.0001 = 7.0003.
+            BeldavikActionProcessor dsap = new BeldavikActionProcessor(this._ActionID + (smackCount * 0.0001), pp);
             // The condition is evaluated on the sub-action, so it can test the per-profile values.
             if (skip || dsap.ConditionResult == BELDAVIKProcessActionConditionResult.Skip)
             {
@@ -515,7 +515,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
 
         public string GetProfileEnvironmentVariable(string hku, string name, string defaultValue)
         {
-            return Registry.GetValue(SWDTools.JoinPath(hku, "Environment"), name, defaultValue).ToString();
+            return (Registry.GetValue(SWDTools.JoinPath(hku, "Environment"), name, defaultValue) ?? defaultValue).ToString();
         }
         
         public string GetMachineEnvironmentVariable(string name, string defaultValue)

@@ -425,7 +425,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
 		{
 			// The mutex is named, so it is shared across processes. Two engines starting at the
 			// same moment cannot both claim the same session ID.
-			Mutex sessionIdMutex = new Mutex( false, @"BELDAVIKScript-SessionID-Generator" );
+			using Mutex sessionIdMutex = new Mutex( false, @"BELDAVIKScript-SessionID-Generator" );
 			try
 			{
 				//This lock ensures that no SessionIDs are created that are the same.
@@ -730,7 +730,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
 				{
 					// The "-sourcedir" argument wins. Otherwise the folder of the script file is
 					// used, which may prompt for or validate the script.
-					_sourcedir = CommandLineArgs.GetValue( "sourcedir", Path.GetDirectoryName( SourceScriptFile ) ).TrimEnd( new char[1] { '\\' } );
+					_sourcedir = ( CommandLineArgs.GetValue( "sourcedir", null ) ?? Path.GetDirectoryName( SourceScriptFile ) ).TrimEnd( new char[1] { '\\' } );
 				}
 				return _sourcedir;
 			}
@@ -851,7 +851,9 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
 				string paramName = m.Groups[ "Name" ].Value.Trim();
 
 				//Get the value for the parameter from the name.
-				string rval = GetEngineParameterValue( paramName ).ToString();
+				object pval = GetEngineParameterValue( paramName );
+				if ( pval == null ) throw new BeldavikScriptEngineException( "The engine variable <%" + paramName + "%> has no value." );
+				string rval = pval.ToString();
 
 				//Remove the variable from the string.
 				s = s.Remove( m.Index, m.Length );

@@ -27,7 +27,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
 			new[] { "||" },
 			new[] { "&&" },
 			null,
-			new[] { "|", "BITOR" },
+			new[] { "|" },
 			new[] { "^" },
 			new[] { "&" },
 			new[] { "==", "!=" },
@@ -163,7 +163,6 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
 						if ( a is string || b is string ) return ToText( a ) + ToText( b );
 						return Arithmetic( op, a, b );
 					case "|":
-					case "BITOR":
 					case "&":
 					case "^":
 						if ( a is bool && b is bool )

@@ -34,7 +34,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
                         break;
                     }
                     notIn = i > 0 && tokens[i - 1] == "NOT";
-                    if ((tokens[ib = (i + 1)]) != "(") throw new InvalidExpressionException("Invalid \"IN\" expression - Missing opening parenthesis after \"IN\" keyword!", expression);
+                    if ((ib = (i + 1)) >= tokens.Count || (tokens[ib]) != "(") throw new InvalidExpressionException("Invalid \"IN\" expression - Missing opening parenthesis after \"IN\" keyword!", expression);
                     // Only the first ")" after "(" is taken, so list items cannot contain nested
                     // parentheses.
                     if ((ie = tokens.IndexOf(")", ib)) == -1) throw new InvalidExpressionException("Invalid \"IN\" expression - Missing closing parenthesis in the \"IN\" expression!", expression);
@@ -74,6 +74,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
                         case "AND": tokens[i] = "&&"; break;
                         case "OR": tokens[i] = "||"; break;
                         case "BITAND": tokens[i] = "&"; break;
+                        case "BITOR": tokens[i] = "|"; break;
                         case "BITXOR": tokens[i] = "^"; break;
                         case "YES": tokens[i] = "TRUE"; break;
                         case "NO": tokens[i] = "FALSE"; break;

@@ -139,10 +139,10 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
                 // The most specific name is tried first, keyed by version plus product type, for
                 // example "6.1 Workstation". The next lookup falls back to the version alone, for
                 // example "6.1".
-                retVal = Registry.GetValue( k, String.Format( "{0:0.0} {1}", OSVersion, ProductType ), null ) as string;
+                retVal = Registry.GetValue( k, String.Format( CultureInfo.InvariantCulture, "{0:0.0} {1}", OSVersion, ProductType ), null ) as string;
                 if ( retVal == null )
                 {
-                    retVal = Registry.GetValue( k, String.Format( "{0:0.0}", OSVersion ), null ) as string;
+                    retVal = Registry.GetValue( k, String.Format( CultureInfo.InvariantCulture, "{0:0.0}", OSVersion ), null ) as string;
                 }
                 // Both registry lookups can return null, either because the key or value is
                 // missing or because the value is not a string.
