@@ -15,8 +15,10 @@
             </asp:Panel>
             <asp:GridView ID="gvValueSets" runat="server" DataSourceID="dsValueSets" AutoGenerateColumns="false" EmptyDataText="No value sets.">
                 <Columns>
-                    <asp:HyperLinkField HeaderText="Value Key" DataTextField="ValueKey" DataNavigateUrlFields="ValueKey"
-                        DataNavigateUrlFormatString="~/valueSetDetails.aspx?ValueKey={0}" />
+                    <asp:TemplateField HeaderText="Value Key">
+                        <ItemTemplate><asp:HyperLink runat="server" Text='<%# Eval("ValueKey") %>'
+                            NavigateUrl='<%# "~/valueSetDetails.aspx?ValueKey=" + HttpUtility.UrlEncode((string)Eval("ValueKey")) %>' /></ItemTemplate>
+                    </asp:TemplateField>
                     <asp:BoundField HeaderText="Name" DataField="ValueName" />
                     <asp:BoundField HeaderText="Description" DataField="ValueDescription" />
                 </Columns>

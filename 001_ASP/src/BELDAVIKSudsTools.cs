@@ -85,9 +85,9 @@ public static class BELDAVIKSudsTools
         if (searchRoot.Contains(@"://") == false)
             searchRoot = @"GC://" + searchRoot;
 
-        DirectoryEntry entry = new DirectoryEntry(searchRoot);
+        using DirectoryEntry entry = new DirectoryEntry(searchRoot);
 
-        DirectorySearcher mySearcher = new DirectorySearcher(entry);
+        using DirectorySearcher mySearcher = new DirectorySearcher(entry);
 
         mySearcher.Filter = searchCriteria;
 
@@ -108,7 +108,7 @@ public static class BELDAVIKSudsTools
 
         // distinguishedName is read from a fresh entry, since the search asked for property names
         // only.
-        DirectoryEntry de = result.GetDirectoryEntry();
+        using DirectoryEntry de = result.GetDirectoryEntry();
 
         // Without the property this is "VALUE_NOT_FOUND", which then passes through path
         // conversion.

@@ -17,7 +17,7 @@ public class Crypto {
 
         ICryptoTransform enc = des.CreateEncryptor();
 
-        byte[] data = ASCIIEncoding.ASCII.GetBytes(s);
+        byte[] data = Encoding.UTF8.GetBytes(s);
         byte[] encrypted = enc.TransformFinalBlock(data, 0, data.Length);
 
         string encryptedStr = Convert.ToBase64String(encrypted);
@@ -43,7 +43,7 @@ public class Crypto {
         byte[] data = Convert.FromBase64String(s);
         byte[] decrypted = dec.TransformFinalBlock(data, 0, data.Length);
 
-        string decryptedStr = ASCIIEncoding.ASCII.GetString(decrypted);
+        string decryptedStr = Encoding.UTF8.GetString(decrypted);
 
         return decryptedStr;
     }

@@ -184,7 +184,7 @@ public static class SiteData
         // The sender always comes from configuration, replacing any From set by the caller.
         m.From = new MailAddress(GetWebConfigSetting(@"EmailAddress"));
 
-        var mc = new SmtpClient();
+        using var mc = new SmtpClient();
 
         // Email credentials
         string cred = SiteData.GetWebConfigSetting(@"EmailCredentials");
@@ -212,8 +212,7 @@ public static class SiteData
 
     public static void RedirectValueSetDetails(string valueKey)
     {
-        // valueKey is appended to the query string without URL encoding.
-        CurrentContext.Response.Redirect(@"~/valueSetDetails.aspx?ValueKey=" + valueKey);
+        CurrentContext.Response.Redirect(@"~/valueSetDetails.aspx?ValueKey=" + HttpUtility.UrlEncode(valueKey));
     }
 
     public static void RedirectSudsHome()

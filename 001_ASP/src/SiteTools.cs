@@ -49,15 +49,15 @@ public static class SiteTools
     static Random rand = new Random();
 
     /// <summary>
-    /// This method returns a string where each character has been converted to its equivalent 
+    /// This method returns a string where each UTF-8 byte of the text has been converted to its equivalent 
     /// hexedecimal value as a text string.
     /// </summary>
     public static string StringToHexString(string s)
     {
         string hexStr = "";
-        char[] chars = s.ToCharArray();
+        byte[] chars = Encoding.UTF8.GetBytes(s);
 
-        foreach (char c in chars)
+        foreach (byte c in chars)
         {
             // Note that Convert.ToString calls ToString() to get the hexadecimal representation of the number.
             // What this means is that you'll get at least 1 digit for each character value.  In the case
@@ -68,21 +68,21 @@ public static class SiteTools
         return hexStr.ToUpper();
     }
     /// <summary>
-    /// This method returns a string by converting a hexedecimal string of values to its equivalent
+    /// This method returns a string by converting a hexedecimal string of UTF-8 byte values to its equivalent
     /// character representation.
     /// </summary>
     public static string HexStringToString(string hs)
     {
-        string s = "";
+        byte[] s = new byte[hs.Length / 2];
         string hexChar;
 
         for (int i = 0; i < hs.Length; i += 2)
         {
             hexChar = hs.Substring(i, 2);
-            s += ((char)Convert.ToInt32(hexChar, 16)).ToString();
+            s[i / 2] = (byte)Convert.ToInt32(hexChar, 16);
         }
 
-        return s;
+        return Encoding.UTF8.GetString(s);
     }
 
     /// <summary>
@@ -142,17 +142,19 @@ public static class SiteTools
     }
 
     /// <summary>
-    /// This method provides a way to lookup a string resource by name from the first embeded resource of the entry assembly.
+    /// This method provides a way to lookup a string resource by name from the first embeded resource of the entry assembly,
+    /// or of this assembly where there is none (a hosted web application).
     /// </summary>
     public static string GetStringResourse(string name)
     {
         // Get the resource names of the entry assembly
-        string[] resourceNames = Assembly.GetEntryAssembly().GetManifestResourceNames();
+        Assembly assembly = Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly();
+        string[] resourceNames = assembly.GetManifestResourceNames();
         if (resourceNames.Length == 0)
             throw new InvalidOperationException("Assembly does not contain any resources.");
 
         // Retrieve the first resource from the resource file (ideally there should only be one)
-        using (ResourceSet resources = new ResourceSet(Assembly.GetEntryAssembly().GetManifestResourceStream(resourceNames[0])))
+        using (ResourceSet resources = new ResourceSet(assembly.GetManifestResourceStream(resourceNames[0])))
         {
             return resources.GetString(name, true);
         }
@@ -175,12 +177,12 @@ public static class SiteTools
         RegistryKey HKLM = Registry.LocalMachine;
         RegistryKey sharesKey = HKLM.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\lanmanserver\Shares");
         object shareObject = sharesKey.GetValue(share);
+        sharesKey.Close();
         if (shareObject == null)
             return null;
 
         // The value is a multi-string registry value so we have to break it up into lines.
         string[] shareLines = (string[])shareObject;
-        sharesKey.Close();
 
         // Loop through each line and look for path
         foreach (string line in shareLines)
@@ -466,7 +468,7 @@ public static class SiteTools
     {
         try
         {
-            RegistryKey reg = hive.OpenSubKey(subkey);
+            using RegistryKey reg = hive.OpenSubKey(subkey);
             return RegValueExists(reg, name);
         }
         catch
@@ -567,8 +569,8 @@ public static class SiteTools
     /// </summary>
     public static bool RegCopyKey(RegistryKey parentKey, string keyNameToCopy, string newKeyName)
     {
-        RegistryKey destinationKey = parentKey.CreateSubKey(newKeyName);
-        RegistryKey sourceKey = parentKey.OpenSubKey(keyNameToCopy);
+        using RegistryKey destinationKey = parentKey.CreateSubKey(newKeyName);
+        using RegistryKey sourceKey = parentKey.OpenSubKey(keyNameToCopy);
 
         RegRecursiveCopyKey(sourceKey, destinationKey);
         return true;
@@ -588,8 +590,8 @@ public static class SiteTools
         string[] subKeyNames = sourceKey.GetSubKeyNames();
         foreach (string subKeyname in subKeyNames)
         {
-            RegistryKey subsourceKey = sourceKey.OpenSubKey(subKeyname);
-            RegistryKey subdestinationKey = destinationKey.CreateSubKey(subKeyname);
+            using RegistryKey subsourceKey = sourceKey.OpenSubKey(subKeyname);
+            using RegistryKey subdestinationKey = destinationKey.CreateSubKey(subKeyname);
             RegRecursiveCopyKey(subsourceKey, subdestinationKey);
         }
     }
@@ -796,8 +798,10 @@ public static class SiteTools
     /// </summary>
     public static object RandomlySelectFromList(object[] list)
     {
-        // Get a random integer from 0 to (list.Length - 1)
-        int index = rand.Next(0, (list.Length));
+        // Get a random integer from 0 to (list.Length - 1); the shared generator is not thread safe
+        int index;
+        lock (rand)
+            index = rand.Next(0, (list.Length));
 
         // Return the object at the specified valid continuous range from 0 - (list.Length - 1) 
         return list[index];

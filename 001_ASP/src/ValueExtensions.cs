@@ -367,16 +367,15 @@ public static class ValueExtensions
 
     #region Int Extensions
 
-    // Return the sume of all available values in an enum for inversion later
+    // Return the bitwise OR of all available values in an enum for inversion later
     [System.Diagnostics.DebuggerStepThrough()]
     public static int GetEnumAllValues<TEnum>()
     {
-        // Values are summed, so this equals a bitwise OR only when every member is a distinct
-        // single flag; a zero member adds nothing.
+        // The values are ORed, so the mask keeps every bit of every member, flags or not.
         int mask = 0;
         foreach (TEnum e in Enum.GetValues(typeof(TEnum)))
         {
-            mask += Convert.ToInt32(e);
+            mask |= Convert.ToInt32(e);
         }
         return mask;
     }

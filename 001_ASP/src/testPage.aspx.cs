@@ -13,6 +13,8 @@ public partial class testPage : System.Web.UI.Page, IRequiresSessionState
 {
     protected void Page_Load(object sender, EventArgs e)
     {
+        SiteData.UserSiteAccess.AssertPageAccess(SitePermissions.FullControl);
+
         using (StringWriter sw = new StringWriter())
         {
             sw.NewLine = "<br/>\r\n";

@@ -68,10 +68,10 @@ public class PermissionPageTests
         Assert.Contains("Subject: *** Website Error ***", text);
         Assert.Contains("This is a test of the exception handling routine.", text);
 
-        var plain = new Browser(SiteFixture.Plain).Get("testPage.aspx").Click("buttonGenerateError");
+        var plain = new Browser(SiteFixture.Plain).Get("testPage.aspx");
         Assert.EndsWith("/siteError.aspx", plain.Url);
-        Assert.Contains("This is a test of the exception handling routine.", plain.Html);
-        Assert.DoesNotContain("System.Exception:", plain.Html);
+        Assert.Contains("Permission Required = FullControl", plain.Html);
+        Assert.DoesNotContain("HttpContext.Current.User.Identity.Name", plain.Html);
         Assert.DoesNotContain("Session State", plain.Html);
     }
 

@@ -58,6 +58,13 @@ public class SiteValueTests
     }
 
     [Fact]
+    public void HexTextAndIntEnumerationsConvertBack()
+    {
+        Assert.Equal("Zürich €", SiteTools.HexStringToString(SiteTools.StringToHexString("Zürich €")));
+        Assert.Equal(DayOfWeek.Tuesday, 2.AsEnumeration<DayOfWeek>());
+    }
+
+    [Fact]
     public void TheFirstMatchingMaskInOrderWins()
     {
         string key = "M" + Guid.NewGuid().ToString("N").Substring(0, 12).ToUpper();
