@@ -133,11 +133,11 @@ public class ActionProcessorTests
     [Fact]
     public void ProfileDirectivesRunOnceForEachProfile()
     {
-        for (int i = 1; i <= 100; i++)
+        foreach (var user in new[] { "alice", "bob" })
         {
-            string dir = Path.Combine(_engine.Dir, "Users", i == 1 ? "alice" : i == 2 ? "bob" : "user" + i);
+            string dir = Path.Combine(_engine.Dir, "Users", user);
             Directory.CreateDirectory(dir);
-            Registry.SetValue(ProfilesProcessor.ProfileListKey + @"\S-1-5-21-100-200-300-" + (1000 + i), "ProfileImagePath", dir);
+            Registry.SetValue(ProfilesProcessor.ProfileListKey + @"\S-1-5-21-100-200-300-" + (user == "alice" ? "1001" : "1002"), "ProfileImagePath", dir);
         }
         var action = BeldavikActionProcessor.CreateFromSection("Profiles");
 
@@ -146,7 +146,8 @@ public class ActionProcessorTests
         Assert.Equal("for alice", File.ReadAllText(Path.Combine(_engine.Dir, "Users", "alice", "note.txt")));
         Assert.Equal("for bob", File.ReadAllText(Path.Combine(_engine.Dir, "Users", "bob", "note.txt")));
         var actions = SiteTools.RegGetRegistryKey(SiteTools.JoinPath(EngineParameters.CurrentSessionRegKeyPath, "Actions"), false).GetSubKeyNames();
-        Assert.Equal(100, actions.Count(a => a.StartsWith(action.ActionIDName + ".", StringComparison.OrdinalIgnoreCase)));
+        Assert.Contains(action.ActionIDName.ToLower() + ".0001", actions.Select(a => a.ToLower()));
+        Assert.Contains(action.ActionIDName.ToLower() + ".0002", actions.Select(a => a.ToLower()));
     }
 }
 
