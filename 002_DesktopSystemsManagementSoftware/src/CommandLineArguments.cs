@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using SWDTools = SiteTools;
 
 namespace DesktopSystemsManagement.SoftwareDistribution
 {
@@ -68,7 +67,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution
 
 			char quoteChar = '\0';
 
-			if (!SWDTools.IsStringNullOrEmpty(commandLine))
+			if (!SiteTools.IsStringNullOrEmpty(commandLine))
 			{
 				char[] charStream = commandLine.ToCharArray();
 

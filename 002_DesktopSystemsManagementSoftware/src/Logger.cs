@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using DesktopSystemsManagement.SoftwareDistribution.BeldavikScript;
-using SWDTools = SiteTools;
 
 namespace DesktopSystemsManagement.SoftwareDistribution
 {
@@ -35,7 +34,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution
 			lock ( _lock )
 			{
 				string dir = Path.GetDirectoryName( LogFile );
-				if ( !SWDTools.IsStringNullOrEmpty( dir ) && !Directory.Exists( dir ) )
+				if ( !SiteTools.IsStringNullOrEmpty( dir ) && !Directory.Exists( dir ) )
 					Directory.CreateDirectory( dir );
 
 				File.AppendAllText( LogFile, DateTime.Now.ToString( "yyyy-MM-dd HH:mm:ss" ) + " " + prefix + message + Environment.NewLine );

@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using Microsoft.Win32;
 using System.Text.RegularExpressions;
 using DesktopSystemsManagement.SoftwareDistribution.BeldavikScript.Actions;
-using SWDTools = SiteTools;
 
 namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
 {
@@ -46,11 +45,11 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
         
         public string RegKeyPath
         {
-            get { return SWDTools.JoinPath(EngineParameters.CurrentSessionRegKeyPath, "Actions", ActionIDName); }
+            get { return SiteTools.JoinPath(EngineParameters.CurrentSessionRegKeyPath, "Actions", ActionIDName); }
         }
         public string RegKeyPathDefaults
         {
-            get { return SWDTools.JoinPath(RegKeyPath, "Defaults"); }
+            get { return SiteTools.JoinPath(RegKeyPath, "Defaults"); }
         }
 
         private BeldavikScriptAction _dsa = null;
@@ -147,8 +146,8 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
             {
                 // The first directive fixes the mode for the whole action. Later directives must
                 // use the same mode, and in User mode the same user parameter (compared by
-                // SWDTools.StringsEqual), or the action fails.
-                if (pp.Mode != ProfileProcessingMode || (pp.Mode == BeldavikProfileProcParams.ProfileProcMode.User && !SWDTools.StringsEqual(pp.ModeParameter, ProfileProcessingModeParameter)))
+                // SiteTools.StringsEqual), or the action fails.
+                if (pp.Mode != ProfileProcessingMode || (pp.Mode == BeldavikProfileProcParams.ProfileProcMode.User && !SiteTools.StringsEqual(pp.ModeParameter, ProfileProcessingModeParameter)))
                 {
                     throw new BeldavikScriptFailureException(string.Format("Cannot have multiple profile processing directives of differing modes in the same action - Mode1:{0}={1} Mode2:{2}={3}", this._ProfileProcParams[0].Mode, this._ProfileProcParams[0].ModeParameter, pp.Mode, pp.ModeParameter));
                 }
@@ -223,11 +222,11 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
         
         public void SetResult(bool result)
         {
-            this.SetActionValue(RVN_RESULT, SWDTools.IIf(result, "yes", "no"));
+            this.SetActionValue(RVN_RESULT, SiteTools.IIf(result, "yes", "no"));
         }
         public bool GetResult()
         {
-            return SWDTools.BitYesNo(GetActionValue(RVN_RESULT), false);
+            return SiteTools.BitYesNo(GetActionValue(RVN_RESULT), false);
         }
 
         public string GetActionValue(string name)
@@ -245,7 +244,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
         {
             // CreateSubKey opens the action's key, or creates an empty one, so an action with no
             // values yields an empty array.
-            Microsoft.Win32.RegistryKey rk = Registry.LocalMachine.CreateSubKey(SWDTools.JoinPath(EngineParameters.CurrentSessionRegSubKeyPath, @"Actions", ActionIDName));
+            Microsoft.Win32.RegistryKey rk = Registry.LocalMachine.CreateSubKey(SiteTools.JoinPath(EngineParameters.CurrentSessionRegSubKeyPath, @"Actions", ActionIDName));
             try
             {
                 return rk.GetValueNames();
@@ -291,7 +290,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
             string value = "";
             bool reserved = false;
 
-            if (SWDTools.IsStringNullOrEmpty(profileDir)) profileDir = "";
+            if (SiteTools.IsStringNullOrEmpty(profileDir)) profileDir = "";
 
             string[] idparts;
             string userdomain, username;
@@ -326,13 +325,13 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
                     case BeldavikProfileProcParams.ProfileProcValueCategory.ShellFolder:
                         if (ppParams.ValueParameters.Length < 1) throw new BeldavikScriptFailureException("Missing value parameter for profile processing mode: ShellFolder");
 
-                        string usFPath = SWDTools.JoinPath(userkey, @"Software\Microsoft\Windows\CurrentVersion\Explorer\User Shell Folders");
-                        if (SWDTools.RegKeyExists(usFPath))
+                        string usFPath = SiteTools.JoinPath(userkey, @"Software\Microsoft\Windows\CurrentVersion\Explorer\User Shell Folders");
+                        if (SiteTools.RegKeyExists(usFPath))
                         {
-                            RegistryKey uskey = SWDTools.RegGetRegistryKey(usFPath, false);
+                            RegistryKey uskey = SiteTools.RegGetRegistryKey(usFPath, false);
 
                             value = Convert.ToString(uskey.GetValue(ppParams.ValueParameters[0], REG_VALUE_NOT_FOUND, Microsoft.Win32.RegistryValueOptions.DoNotExpandEnvironmentNames));
-                            if (!SWDTools.IsStringNullOrEmpty(value))
+                            if (!SiteTools.IsStringNullOrEmpty(value))
                             {
                                 // The value is read without expansion so %USERPROFILE% can be
                                 // replaced by this profile's directory rather than the running
@@ -347,7 +346,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
                         }
 
                         this.LogFormat("ShellFolder: {0} = \"{1}\"", ppParams.ValueParameters[0], value);
-                        if (value == REG_VALUE_NOT_FOUND || SWDTools.IsStringNullOrEmpty(value))
+                        if (value == REG_VALUE_NOT_FOUND || SiteTools.IsStringNullOrEmpty(value))
                         {
                             Log(0, "Profile missing ShellFolder value!", "NOTE: ");
                             skip = true;
@@ -357,9 +356,9 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
                     case BeldavikProfileProcParams.ProfileProcValueCategory.RegistryValue:
                         if (ppParams.ValueParameters.Length < 2) throw new BeldavikScriptFailureException("Missing value parameter for profile processing mode: RegistryValue");
                         
-                        value = (Registry.GetValue(SWDTools.JoinPath(userkey, ppParams.ValueParameters[0]), ppParams.ValueParameters[1], REG_VALUE_NOT_FOUND) ?? REG_VALUE_NOT_FOUND).ToString();
+                        value = (Registry.GetValue(SiteTools.JoinPath(userkey, ppParams.ValueParameters[0]), ppParams.ValueParameters[1], REG_VALUE_NOT_FOUND) ?? REG_VALUE_NOT_FOUND).ToString();
                         this.LogFormat("RegistryValue: {0}, {1} = \"{2}\"", ppParams.ValueParameters[0], ppParams.ValueParameters[1], value);
-                        if (value == REG_VALUE_NOT_FOUND || SWDTools.IsStringNullOrEmpty(value))
+                        if (value == REG_VALUE_NOT_FOUND || SiteTools.IsStringNullOrEmpty(value))
                         {
                             Log(0, "Profile missing RegistryValue value!", "NOTE: ");
                             skip = true;
@@ -368,9 +367,9 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
 
                     case BeldavikProfileProcParams.ProfileProcValueCategory.Environment:
                          if (ppParams.ValueParameters.Length < 1) throw new BeldavikScriptFailureException("Missing value parameter for profile processing mode: Environment");
-	                    value = (Registry.GetValue(SWDTools.JoinPath(userkey,@"Environment"), ppParams.ValueParameters[0], REG_VALUE_NOT_FOUND) ?? REG_VALUE_NOT_FOUND).ToString();
+	                    value = (Registry.GetValue(SiteTools.JoinPath(userkey,@"Environment"), ppParams.ValueParameters[0], REG_VALUE_NOT_FOUND) ?? REG_VALUE_NOT_FOUND).ToString();
                         this.LogFormat("Environment: {0} = \"{1}\"",ppParams.ValueParameters[0],value);
-                        if (value == REG_VALUE_NOT_FOUND || SWDTools.IsStringNullOrEmpty(value))
+                        if (value == REG_VALUE_NOT_FOUND || SiteTools.IsStringNullOrEmpty(value))
                         {
                             Log(0, "Profile missing Environment value!", "NOTE: ");
                             skip = true;
@@ -379,7 +378,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
 
                     case BeldavikProfileProcParams.ProfileProcValueCategory.ProfileDirectory:
                         value = profileDir;
-                        if (SWDTools.IsStringNullOrEmpty(profileDir))
+                        if (SiteTools.IsStringNullOrEmpty(profileDir))
                         {
                             this.LogFormat("NOTE: Profile Directory does not exist for account!");
                             skip = true;
@@ -515,7 +514,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
 
         public string GetProfileEnvironmentVariable(string hku, string name, string defaultValue)
         {
-            return (Registry.GetValue(SWDTools.JoinPath(hku, "Environment"), name, defaultValue) ?? defaultValue).ToString();
+            return (Registry.GetValue(SiteTools.JoinPath(hku, "Environment"), name, defaultValue) ?? defaultValue).ToString();
         }
         
         public string GetMachineEnvironmentVariable(string name, string defaultValue)
@@ -657,9 +656,9 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
                         LogDebug(2, "Function Path = " + this.ActionDefinition.FunctionPath);
 
                         string sfPath = EngineParameters.ResolveEngineVariables(this.ActionDefinition.SourceFile);
-                        if (!SWDTools.IsPathAbsolute(sfPath))
+                        if (!SiteTools.IsPathAbsolute(sfPath))
                         {
-                            sfPath = SWDTools.JoinPath(EngineParameters.EngineDir, sfPath);
+                            sfPath = SiteTools.JoinPath(EngineParameters.EngineDir, sfPath);
                         }
                         Assembly a = Assembly.LoadFrom(sfPath);
 
@@ -784,7 +783,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
 		            for (int i = 0; i < names.Length; i++)
 		            {
 			            // Switches are stored as "yes" or "no" text, like other parameter values.
-			            dsaction.SetActionValue(names[i], SWDTools.IIf( cmdln.GetSwitch(names[i]), "yes", "no"));
+			            dsaction.SetActionValue(names[i], SiteTools.IIf( cmdln.GetSwitch(names[i]), "yes", "no"));
                         dsaction.DataLog("ACTION PARAMETER SWITCH: {0} = \"{1}\"", names[i], dsaction.GetActionValue(names[i]));  
                     }
                 }

@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics;
-using SWDTools = SiteTools;
 
 namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
 {
@@ -23,7 +22,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
 			_arguments = arguments;
 			_workingDir = workingDir;
 			_waitOnReturn = waitOnReturn;
-			_windowStyle = SWDTools.StringsEqual( windowStyle, "SW_HIDE" ) ? ProcessWindowStyle.Hidden : ProcessWindowStyle.Normal;
+			_windowStyle = SiteTools.StringsEqual( windowStyle, "SW_HIDE" ) ? ProcessWindowStyle.Hidden : ProcessWindowStyle.Normal;
 		}
 
 		/// <summary>

@@ -8,7 +8,6 @@ using System.Text.RegularExpressions;
 using System.IO;
 using System.Security.Principal;
 using System.Threading;
-using SWDTools = SiteTools;
 
 namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
 {
@@ -179,10 +178,10 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
 			{
 				// The value is resolved only once. An empty or null cached value makes the next
 				// read go through the command line and the dialog again.
-				if ( SWDTools.IsStringNullOrEmpty( _srcScriptFile ) )
+				if ( SiteTools.IsStringNullOrEmpty( _srcScriptFile ) )
 				{
 					_srcScriptFile = CommandLineArgs.GetValue( "script" );
-					if ( SWDTools.IsStringNullOrEmpty( _srcScriptFile ) )
+					if ( SiteTools.IsStringNullOrEmpty( _srcScriptFile ) )
 					{
 						// With no "-script" argument, the user is asked to pick a file. Cancelling
 						// the dialog ends the run with an exception rather than returning null.
@@ -441,11 +440,11 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
 					// describe the same instant. An example ID is "S20240102-030405-0607".
 					_sessionTime = DateTime.Now;
 					sessionId = "S" + SessionTime.ToString( "yyyyMMdd-HHmmss-ffff" );
-					tmpSessionRegKey = SWDTools.JoinPath( new string[] { EngineRegMachineKeyPath, @"Sessions", sessionId } );
+					tmpSessionRegKey = SiteTools.JoinPath( new string[] { EngineRegMachineKeyPath, @"Sessions", sessionId } );
 
 					//Make sure this registry key does not already exist.
 					//If it does, try again untill we find a unique one.
-					if ( SWDTools.RegKeyExists( tmpSessionRegKey ) )
+					if ( SiteTools.RegKeyExists( tmpSessionRegKey ) )
 					{
 						// A collision means another session already holds that timestamp key.
 						// Waiting 500 ms guarantees a different time on the next try.
@@ -455,7 +454,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
 					{
 						// The key is created while the mutex is still held. This reserves the ID
 						// before any other process can check for it.
-						SWDTools.RegCreateRegistryKey( tmpSessionRegKey );
+						SiteTools.RegCreateRegistryKey( tmpSessionRegKey );
 						return sessionId;
 					}
 				}
@@ -505,7 +504,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
 			{
 				// The resulting layout is ExecutionHistory\<ScriptID>\<SessionName> under the
 				// engine's HKLM key.
-				return SWDTools.JoinPath( new string[] { ScriptHistoryRegKeyPath, SessionName } );
+				return SiteTools.JoinPath( new string[] { ScriptHistoryRegKeyPath, SessionName } );
 			}
 		}
 
@@ -516,7 +515,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
 		{
 			get
 			{
-				return SWDTools.JoinPath( new string[] { ExecutionHistoryRegKeyPath, ScriptID } );
+				return SiteTools.JoinPath( new string[] { ExecutionHistoryRegKeyPath, ScriptID } );
 			}
 		}
 
@@ -529,7 +528,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
 		{
 			get
 			{
-				return SWDTools.JoinPath( new string[] { EngineRegMachineKeyPath, "ExecutionHistory" } );
+				return SiteTools.JoinPath( new string[] { EngineRegMachineKeyPath, "ExecutionHistory" } );
 			}
 		}
 
@@ -588,7 +587,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
 		{
             get
             {
-                return SWDTools.JoinPath( new string[] { @"HKEY_LOCAL_MACHINE", EngineRegSubKeyPath } );
+                return SiteTools.JoinPath( new string[] { @"HKEY_LOCAL_MACHINE", EngineRegSubKeyPath } );
             }
 		}
 
@@ -599,7 +598,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
 		{
 			get
 			{
-				return SWDTools.JoinPath( new string[] { @"HKEY_CURRENT_USER", EngineRegSubKeyPath } );
+				return SiteTools.JoinPath( new string[] { @"HKEY_CURRENT_USER", EngineRegSubKeyPath } );
 			}
 		}
 
@@ -610,7 +609,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
 		{
 			get
 			{
-				return SWDTools.JoinPath( new string[] { EngineRegMachineKeyPath, @"Sessions", SessionName } );
+				return SiteTools.JoinPath( new string[] { EngineRegMachineKeyPath, @"Sessions", SessionName } );
 			}
 		}
 
@@ -621,7 +620,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
         {
             get
             {
-                return SWDTools.JoinPath( new string[] { EngineRegSubKeyPath, @"Sessions", SessionName } );
+                return SiteTools.JoinPath( new string[] { EngineRegSubKeyPath, @"Sessions", SessionName } );
             }
         }
 
@@ -667,7 +666,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
             {
                 // Reading this before SessionName has been assigned generates a new session ID as
                 // a side effect.
-                return SWDTools.JoinPath( new string[] { SessionsDir, SessionName } );
+                return SiteTools.JoinPath( new string[] { SessionsDir, SessionName } );
             }
         }
 
@@ -680,7 +679,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
         {
             get
             {
-                return SWDTools.JoinPath( new string[] { EngineDir, GetEngineRegStringValue( "ActionLibraryFile" ) } );
+                return SiteTools.JoinPath( new string[] { EngineDir, GetEngineRegStringValue( "ActionLibraryFile" ) } );
             }
         }
 
@@ -822,7 +821,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
                         return string.Format( "{0}.{1}.{2}", OperatingSystemData.MajorVersion, OperatingSystemData.MinorVersion, OperatingSystemData.BuildNumber );
 
                 default:
-                    return SWDTools.GetPropertyFromObjectString( "DesktopSystemsManagement.SoftwareDistribution.BeldavikScript.EngineParameters." + name );
+                    return SiteTools.GetPropertyFromObjectString( "DesktopSystemsManagement.SoftwareDistribution.BeldavikScript.EngineParameters." + name );
             }
 		}
 
@@ -926,7 +925,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
 				{
 					// engine.log lives in the engine directory and is shared by all sessions. The
 					// other logs are kept per session.
-					_engineLog = new Logger( SWDTools.JoinPath( new string[] { EngineDir, "engine.log" } ) );
+					_engineLog = new Logger( SiteTools.JoinPath( new string[] { EngineDir, "engine.log" } ) );
 				}
 
 				return _engineLog;
@@ -949,7 +948,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
 				{
 					// Creating the session log also forces a SessionName, which creates the
 					// session folder before the file is written.
-					_sessionLog = new Logger( SWDTools.JoinPath( new string[] { SessionDir, "session.log" } ) );
+					_sessionLog = new Logger( SiteTools.JoinPath( new string[] { SessionDir, "session.log" } ) );
 				}
 
 				return _sessionLog;
@@ -970,7 +969,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
 			{
 				if ( _parserLog == null )
 				{
-					_parserLog = new Logger( SWDTools.JoinPath( new string[] { SessionDir, "parser.log" } ) );
+					_parserLog = new Logger( SiteTools.JoinPath( new string[] { SessionDir, "parser.log" } ) );
 				}
 
 				return _parserLog;
@@ -991,7 +990,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
 			{
 				if ( _dataLog == null )
 				{
-					_dataLog = new Logger( SWDTools.JoinPath( new string[] { SessionDir, "action-data.log" } ) );
+					_dataLog = new Logger( SiteTools.JoinPath( new string[] { SessionDir, "action-data.log" } ) );
 				}
 
 				return _dataLog;
@@ -1003,7 +1002,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
 		/// </summary>
 		public static bool DisplayRebootBalloonMessage()
 		{
-			string path = SWDTools.JoinPath( new string[] { EngineParameters.EngineRegMachineKeyPath, "RebootBalloon" } );
+			string path = SiteTools.JoinPath( new string[] { EngineParameters.EngineRegMachineKeyPath, "RebootBalloon" } );
 
 			Registry.SetValue( path, "BalloonTitle", "Reboot Required" );
 			Registry.SetValue( path, "BalloonText", "Your computer requires a restart in order to complete the last software installation." +
@@ -1029,7 +1028,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
 		/// <param name="settingsRegPath"></param>
 		public static bool DisplayBalloonMessage( string settingsRegPath, string logTag )
 		{
-			string file = SWDTools.JoinPath( new string[] { EngineParameters.EngineDir, "BeldavikScriptTrayBalloon.exe" } );
+			string file = SiteTools.JoinPath( new string[] { EngineParameters.EngineDir, "BeldavikScriptTrayBalloon.exe" } );
 			string parameters = string.Format( "ParamRegPath=\"{0}\"", settingsRegPath );
 			string dir = EngineParameters.SessionDir;
 			string window = "SW_SHOWNORMAL";
@@ -1218,7 +1217,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
         public static void ClearWindowsRunKey()
         {
 			//Delete the registry value
-			RegistryKey regKey = SWDTools.RegGetRegistryKey( WindowsRunKey, true );
+			RegistryKey regKey = SiteTools.RegGetRegistryKey( WindowsRunKey, true );
 			// With throwOnMissingValue set to false, the delete does nothing when the value is
 			// missing, so clearing twice is harmless.
 			regKey.DeleteValue( WindowsRunValueName, false );

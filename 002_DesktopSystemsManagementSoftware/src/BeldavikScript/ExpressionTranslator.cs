@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Text.RegularExpressions;
-using SWDTools = SiteTools;
 
 namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
 { 
@@ -100,7 +99,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
 
             StringBuilder sb = new StringBuilder();
             Boolean inQuotes = false;
-            if (!SWDTools.IsStringNullOrEmpty(expression))
+            if (!SiteTools.IsStringNullOrEmpty(expression))
             {
                 Char c;
                 Char[] exp = expression.ToCharArray();

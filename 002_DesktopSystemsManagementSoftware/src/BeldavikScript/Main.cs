@@ -5,7 +5,6 @@ using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
 using System.Globalization;
 using Microsoft.Win32;
-using SWDTools = SiteTools;
 
 
 
@@ -134,7 +133,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
             get
             {
                 string retVal = null;
-                string k = SWDTools.JoinPath( new string[] { 
+                string k = SiteTools.JoinPath( new string[] { 
                     EngineParameters.EngineRegMachineKeyPath, "WinVersionNames" } );
                 // The most specific name is tried first, keyed by version plus product type, for
                 // example "6.1 Workstation". The next lookup falls back to the version alone, for

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Security.Principal;
 using Microsoft.Win32;
-using SWDTools = SiteTools;
 
 namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
 {
@@ -53,7 +52,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
 			}
 
 			bool result = true;
-			RegistryKey list = SWDTools.RegGetRegistryKey( ProfileListKey, false );
+			RegistryKey list = SiteTools.RegGetRegistryKey( ProfileListKey, false );
 			if ( list == null )
 			{
 				_log( "No user profiles found: " + ProfileListKey );
@@ -62,18 +61,18 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
 
 			foreach ( string sid in list.GetSubKeyNames() )
 			{
-				string profileDir = Convert.ToString( Registry.GetValue( SWDTools.JoinPath( ProfileListKey, sid ), "ProfileImagePath", "" ) );
+				string profileDir = Convert.ToString( Registry.GetValue( SiteTools.JoinPath( ProfileListKey, sid ), "ProfileImagePath", "" ) );
 				string ntid = GetAccountName( sid, profileDir );
 				string user = ntid.Substring( ntid.LastIndexOf( '\\' ) + 1 );
-				bool current = SWDTools.StringsEqual( user, Environment.UserName );
+				bool current = SiteTools.StringsEqual( user, Environment.UserName );
 
-				if ( SWDTools.StringArrayContains( user, _excluded ) || SWDTools.StringArrayContains( ntid, _excluded ) )
+				if ( SiteTools.StringArrayContains( user, _excluded ) || SiteTools.StringArrayContains( ntid, _excluded ) )
 					continue;
-				bool named = SWDTools.StringsEqual( _target, "Current" ) ? current : SWDTools.StringArrayContains( _target, "EveryUser", ntid, user );
+				bool named = SiteTools.StringsEqual( _target, "Current" ) ? current : SiteTools.StringArrayContains( _target, "EveryUser", ntid, user );
 				if ( !named )
 					continue;
 
-				result &= Call( SWDTools.JoinPath( "HKEY_USERS", sid ), ntid, sid, current, profileDir );
+				result &= Call( SiteTools.JoinPath( "HKEY_USERS", sid ), ntid, sid, current, profileDir );
 			}
 			list.Close();
 
