@@ -23,22 +23,22 @@ namespace ConsoleApplication1
                 {
                     if (args.Count() > 1)
                     {
-                        if (Operators.CompareString((args[1].ToUpper()), "POST", false) ==0)
+                        if (Operators.CompareString(args[1].ToUpper(), "POST", false) == 0)
                         {
 
                             // Get the current version
                             var line = sr.ReadLine();
                             // Quoted version text; cutting at the backslash drops the trailing \0
                             // so the version can be used in folder and file names.
-                            var s = (line.Split( (char)34 )[1]);
+                            var s = line.Split('"')[1];
 
-                            var CurrentVersion = s.Split((char)92)[0];
+                            var CurrentVersion = s.Split('\\')[0];
 
                             var HistoryPath = BasePath + "..\\History\\" + CurrentVersion;
                             // Archive the source code
                             Directory.CreateDirectory(HistoryPath);
                             var files = Directory.GetFiles(BasePath + "..\\", "*.c");
-                            for (int i = 0, loopTo = files.Length - 1; i <= loopTo; i += 1)
+                            for (int i = 0; i < files.Length; i++)
                             {
                                 var SourceFile = files[i];
                                 try
@@ -54,7 +54,7 @@ namespace ConsoleApplication1
                             }
 
                             files = Directory.GetFiles(BasePath + "..\\", "*.h");
-                            for (int i = 0, loopTo1 = files.Length - 1; i <= loopTo1; i += 1)
+                            for (int i = 0; i < files.Length; i++)
                             {
                                 var SourceFile = files[i];
                                 try
@@ -88,12 +88,11 @@ namespace ConsoleApplication1
                     // Pre-build path: Version.h's first line is expected as #define VER
                     // "a.b.YYDDD.R\0", the form written below. The reader is still open, so this
                     // reads that first line.
-                    var l6 = sr.ReadLine();
-                    // Text between the first pair of double quotes (char 34), e.g. 1.0.24045.3\0.
-                    var Version = (l6.Split((char)34)[1]);
-                    // Splits on '.' (char 46): {"1","0","24045","3\0"}. Fewer than four parts
-                    // throws here.
-                    var EditionComponents = Version.Split((char)46);
+                    var firstLine = sr.ReadLine();
+                    // Text between the first pair of double quotes, e.g. 1.0.24045.3\0.
+                    var Version = firstLine.Split('"')[1];
+                    // Splits on '.': {"1","0","24045","3\0"}. Fewer than four parts throws here.
+                    var EditionComponents = Version.Split('.');
 
                     // Two-digit year plus zero-padded day of year, e.g. 2024, day 45 gives 24045.
                     var YY = DateAndTime.Now.Year.ToString().Substring(2, 2);
@@ -105,9 +104,9 @@ namespace ConsoleApplication1
                     // 24045.3 built on day 46 becomes 24046.1.
                     if (Operators.CompareString(EditionComponents[2], DayComponent, false) == 0)
                     {
-                        // Strips the literal \0 by cutting at the backslash (char 92) before
-                        // parsing the revision number.
-                        Revision = Conversions.ToInteger(EditionComponents[3].Split((char)92)[0]) + 1;
+                        // Strips the literal \0 by cutting at the backslash before parsing the
+                        // revision number.
+                        Revision = Conversions.ToInteger(EditionComponents[3].Split('\\')[0]) + 1;
                     }
 
                     v = EditionComponents[0] + "." + EditionComponents[1] + "." + DayComponent + "." + Conversions.ToString(Revision);
@@ -124,7 +123,7 @@ namespace ConsoleApplication1
             // Overwrites Version.h with a single define; any other lines in the file are lost.
             using (var sw = new StreamWriter(BasePath + "..\\Version.h", false))
             {
-                sw.WriteLine("#define VER " + (char)34 + v + "\\0" + (char)34);
+                sw.WriteLine("#define VER \"" + v + "\\0\"");
             }
         }
     }
