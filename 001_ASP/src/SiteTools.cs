@@ -55,14 +55,14 @@ public static class SiteTools
     public static string StringToHexString(string s)
     {
         string hexStr = "";
-        byte[] chars = Encoding.UTF8.GetBytes(s);
+        byte[] bytes = Encoding.UTF8.GetBytes(s);
 
-        foreach (byte c in chars)
+        foreach (byte b in bytes)
         {
             // Note that Convert.ToString calls ToString() to get the hexadecimal representation of the number.
             // What this means is that you'll get at least 1 digit for each character value.  In the case
             // that we get 1 digit, we'll reformat and pad it to 2 digits so the data is uniform.
-            hexStr += Convert.ToString((int)c, 16).PadLeft(2, '0');
+            hexStr += Convert.ToString(b, 16).PadLeft(2, '0');
         }
 
         return hexStr.ToUpper();

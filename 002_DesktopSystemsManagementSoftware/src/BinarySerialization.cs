@@ -93,7 +93,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution
 			try
 			{
 				//Perform the deserialization
-				obj = (object)binary_input.Deserialize (stream);
+				obj = binary_input.Deserialize (stream);
 			}
 			finally
 			{
@@ -131,7 +131,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution
 			try
 			{
 				//Perform the deserialization
-				obj = (object)binary_input.Deserialize (decryptionStream);
+				obj = binary_input.Deserialize (decryptionStream);
 			}
 			finally
 			{
@@ -192,7 +192,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution
 				binary_input.AssemblyFormat = System.Runtime.Serialization.Formatters.FormatterAssemblyStyle.Simple;
 			
 				//Perform the deserialization, and return the instance
-				return ((object)binary_input.Deserialize (deserializing_stream));
+				return binary_input.Deserialize (deserializing_stream);
 			}
 			finally
 			{
@@ -275,7 +275,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution
 			try
 			{
 				//Perform the deserialization, and return the instance
-				return ((object)binary_input.Deserialize (decryptionStream));
+				return binary_input.Deserialize (decryptionStream);
 			}
 			finally
 			{

@@ -620,14 +620,13 @@ namespace DesktopSystemsManagement.SoftwareDistribution
 
             foreach (string key in keys)
             {
-                string theKey = key;
-                Match m = regex.Match(theKey);
+                Match m = regex.Match(key);
                 if (m.Success)
                 {
                     // Digits beyond the range of int throw here. Item01 and Item1 share index 1,
                     // so the later key replaces the earlier one.
                     index = int.Parse(m.Groups["Index"].Value);
-                    list[index] = theKey;
+                    list[index] = key;
                 }
             }
 
@@ -635,9 +634,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution
             // Item1, Item2, Item10.
             foreach (string key in list.Values)
             {
-                string theKey = key;
-
-                sortedKeyList.Add(GetValue(section, theKey, file, resolve, ValueNotFound));
+                sortedKeyList.Add(GetValue(section, key, file, resolve, ValueNotFound));
             }
 
             return sortedKeyList.ToArray();

@@ -21,7 +21,6 @@ namespace GalriVo.SvnVersionIncrementor {
         }
 
         private int GetCurrentSVNRevision(string svnPath) {
-            int svnRev = 0;
             using SvnClient client = new SvnClient();
             SvnInfoEventArgs svnInfo;
             // The solution's folder is the target, so the last commit in the project's directory is
@@ -29,8 +28,7 @@ namespace GalriVo.SvnVersionIncrementor {
             client.GetInfo(SvnPathTarget.FromString(svnPath), out svnInfo);
             // LastChangeRevision is a long; the cast to int wraps silently for revisions above
             // int.MaxValue.
-            svnRev = (int)svnInfo.LastChangeRevision;
-            return svnRev;
+            return (int)svnInfo.LastChangeRevision;
         }
     }
 }

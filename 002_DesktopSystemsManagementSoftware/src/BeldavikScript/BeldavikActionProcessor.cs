@@ -32,7 +32,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
             // Pads the ID to four digits by adding 10000 and dropping the leading "1": ID 7 gives
             // "10007", then "ACTION-0007". A per-profile sub-action ID of 7.0003 gives
             // "ACTION-0007.0003". IDs of 10000 or more keep a leading digit and no longer pad.
-            get { return "ACTION-" + ((_ActionID + 10000).ToString() as string).Remove(0, 1); }
+            get { return "ACTION-" + (_ActionID + 10000).ToString().Remove(0, 1); }
         }
 
 

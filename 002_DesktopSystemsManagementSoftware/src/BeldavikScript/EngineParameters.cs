@@ -354,11 +354,9 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
 			{
 				//DateTime does not accept a "null".  It accepts DateTime.MinValue as its default value.
 				//So we will check if sesion time is MinValue and then set it to the current time.
-				long lngst = _sessionTime.Ticks;
-				DateTime dt_min = DateTime.MinValue;
 				// DateTime.MinValue stands for "not set". The first read fixes the session time,
 				// and every later read returns that same instant.
-				if ( lngst == dt_min.Ticks )
+				if ( _sessionTime == DateTime.MinValue )
 				{
 					//This should be done very early in the engine.
 					//This is the session time! Woohoo!
@@ -1169,16 +1167,14 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
 			//Get the command line values and populate them into the dictionary.
             Dictionary<string, string> values = new Dictionary<string,string>(StringComparer.OrdinalIgnoreCase);
             Dictionary<string, Boolean> switches = new Dictionary<string, bool>( StringComparer.OrdinalIgnoreCase );
-			foreach ( string s in CommandLineArgs.GetValueNames() )
+			foreach ( string key in CommandLineArgs.GetValueNames() )
 			{
-				string key = s;
 				// Every original named argument is copied, so the resumed run gets the same
 				// parameters.
 				values[ key ] = CommandLineArgs.GetValue( key );
 			}
-			foreach (string s in CommandLineArgs.GetSwitchNames())
+			foreach (string key in CommandLineArgs.GetSwitchNames())
 			{
-				string key = s;
 				switches[ key ] = CommandLineArgs.GetSwitch( key );
 			}
 
