@@ -74,12 +74,12 @@ namespace BuildAddinFile
             var program = new Program();
 
             if (program.ParseArgs(args))
-                program.DoYourThing();
+                program.WriteAddinFile();
             else
                 Environment.ExitCode = 1;
         }
 
-        private void DoYourThing()
+        private void WriteAddinFile()
         {
             // Replacements run in this order on the growing text, so a value that itself contains
             // a later placeholder, such as "$(Assembly)" inside the friendly name, is also

@@ -102,7 +102,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
         /// </summary>
         private Regex pmEnvVar = new Regex(@"(?<!%)%(?<VarName>[^%]+)%(?!%)", RegexOptions.Compiled);
         private string percentTag = "XXPCTXX";
-        private int smackCount = 0;
+        private int profileCount = 0;
 
 		private string _ActionName;
 		public string ActionName
@@ -285,7 +285,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
         /// </summary>
         public bool ProfileProcAction(string userkey, string ntid, string sid, bool currentUser, string profileDir)
         {
-            this.smackCount++;
+            this.profileCount++;
             Dictionary<string, string> pp = GetValues();
             string value = "";
             bool reserved = false;
@@ -484,7 +484,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
             this.Log(0, "Begin Action Processing for Profile: " + ntid);
             // Each profile gets its own sub-action ID, so its values sit under a separate registry
             // key. The third profile processed for action 7 gets 7 + 3 * 0.0001 = 7.0003.
-            BeldavikActionProcessor dsap = new BeldavikActionProcessor(this._ActionID + (smackCount * 0.0001), pp);
+            BeldavikActionProcessor dsap = new BeldavikActionProcessor(this._ActionID + (profileCount * 0.0001), pp);
             // The condition is evaluated on the sub-action, so it can test the per-profile values.
             if (skip || dsap.ConditionResult == BELDAVIKProcessActionConditionResult.Skip)
             {

@@ -188,7 +188,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
         public static List<String> Operators = new List<String>(new[] 
             { "<<", ">>", "+", "-", "*", "/", "%", "&&", "\\", "|", "||", "&", "^", "!", "==", "!=", ">=", "<=", "=", "<", ">", "<>" });
 
-        private static System.Text.RegularExpressions.Regex pmNumberic = new System.Text.RegularExpressions.Regex(@"^(?:[0-9]+)?(?:\.[0-9]+)?$", RegexOptions.Compiled);
+        private static System.Text.RegularExpressions.Regex pmNumeric = new System.Text.RegularExpressions.Regex(@"^(?:[0-9]+)?(?:\.[0-9]+)?$", RegexOptions.Compiled);
         private static System.Text.RegularExpressions.Regex pmVersion = new System.Text.RegularExpressions.Regex(@"^([0-9]+)?(\.[0-9]+){0,3}$", RegexOptions.Compiled); // Value can be fragmented upto 4 places!! e.g. 1.0.0.0
         /// <summary>
         /// A token may stay bare if it is a keyword (any case), punctuation, an operator, a plain
@@ -196,7 +196,7 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
         /// </summary>
         public static Boolean IsValidUnQuoted(String s)
         {
-            if (Keywords.Contains(s.ToUpper()) || Punctuations.Contains(s) || Operators.Contains(s) || pmNumberic.IsMatch(s) || pmVersion.IsMatch(s)) 
+            if (Keywords.Contains(s.ToUpper()) || Punctuations.Contains(s) || Operators.Contains(s) || pmNumeric.IsMatch(s) || pmVersion.IsMatch(s)) 
             {
                 return true;
             }
