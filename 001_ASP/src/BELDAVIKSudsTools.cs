@@ -232,7 +232,7 @@ public static class BELDAVIKSudsTools
 
     public static string GetDirectoryEntryProperty(DirectoryEntry de, string propertyName)
     {
-        string resultValue = "VALUE_NOT_FOUND";
+        string resultValue = SiteTools.ValueNotFound;
 
         try
         {

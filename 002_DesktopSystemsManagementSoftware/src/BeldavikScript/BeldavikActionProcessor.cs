@@ -233,8 +233,8 @@ namespace DesktopSystemsManagement.SoftwareDistribution.BeldavikScript
         {
             // A missing value reads as null. A stored value that equals the sentinel text also
             // reads as null.
-            string value = Convert.ToString(Registry.GetValue(RegKeyPath, name, "VALUE_NOT_FOUND"));
-            if (value == "VALUE_NOT_FOUND")
+            string value = Convert.ToString(Registry.GetValue(RegKeyPath, name, EngineParameters.ValueNotFound));
+            if (value == EngineParameters.ValueNotFound)
                 return null;
             else
                 return value;
