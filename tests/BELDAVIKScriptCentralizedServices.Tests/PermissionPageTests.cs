@@ -26,26 +26,26 @@ public class PermissionPageTests
         b.Post(null, "listUsers", "EXAMPLE\\someone", "buttonDeleteUser", "Delete User");
         Assert.DoesNotContain("EXAMPLE\\someone", Options(b));
 
-        b.Post(null, "textAddUser", SiteFixture.Carol.ToUpper(), "buttonAddUser", "Add User");
-        Assert.Contains("<option selected=\"selected\" value=\"" + SiteFixture.Carol + "\">", b.Html);
+        b.Post(null, "textAddUser", SiteFixture.Added.ToUpper(), "buttonAddUser", "Add User");
+        Assert.Contains("<option selected=\"selected\" value=\"" + SiteFixture.Added + "\">", b.Html);
         Assert.Empty(Checked(b));
         b.Post("cbListPermissions$2", "cbListPermissions$2", "SudsViewValueSets");
         b.Post("cbListPermissions$3", "cbListPermissions$2", "SudsViewValueSets", "cbListPermissions$3", "SudsAddValueSets");
         Assert.Equal(new[] { "SudsViewValueSets", "SudsAddValueSets" }, Checked(b));
-        b.Post(null, "cbListPermissions$2", "SudsViewValueSets", "cbListPermissions$3", "SudsAddValueSets", "textAddUser", SiteFixture.Carol.ToUpper(), "buttonAddUser", "Add User");
+        b.Post(null, "cbListPermissions$2", "SudsViewValueSets", "cbListPermissions$3", "SudsAddValueSets", "textAddUser", SiteFixture.Added.ToUpper(), "buttonAddUser", "Add User");
         Assert.Equal(new[] { "SudsViewValueSets", "SudsAddValueSets" }, Checked(b));
-        var carol = new Browser(SiteFixture.Carol).Get("sudsManager.aspx");
-        Assert.Contains("buttonAddValueSet", carol.Html);
+        var added = new Browser(SiteFixture.Added).Get("sudsManager.aspx");
+        Assert.Contains("buttonAddValueSet", added.Html);
 
         b.Post("cbListPermissions$2", "cbListPermissions$3", "SudsAddValueSets");
         Assert.Equal(new[] { "SudsAddValueSets" }, Checked(b));
-        carol = new Browser(SiteFixture.Carol).Get("editPermissions.aspx");
-        Assert.EndsWith("/siteError.aspx", carol.Url);
-        Assert.Contains("The current user does not have sufficient privileges to access the requested page!", carol.Html);
-        Assert.Contains("Permission Required = EditPermissions", carol.Html);
+        added = new Browser(SiteFixture.Added).Get("editPermissions.aspx");
+        Assert.EndsWith("/siteError.aspx", added.Url);
+        Assert.Contains("The current user does not have sufficient privileges to access the requested page!", added.Html);
+        Assert.Contains("Permission Required = EditPermissions", added.Html);
 
         b.Post(null, "buttonDeleteUser", "Delete User");
-        Assert.DoesNotContain(SiteFixture.Carol, Options(b));
+        Assert.DoesNotContain(SiteFixture.Added, Options(b));
         Assert.DoesNotContain("cbListPermissions", b.Html);
     }
 

@@ -133,18 +133,18 @@ public class ActionProcessorTests
     [Fact]
     public void ProfileDirectivesRunOnceForEachProfile()
     {
-        foreach (var user in new[] { "alice", "bob" })
+        foreach (var user in new[] { "userone", "usertwo" })
         {
             string dir = Path.Combine(_engine.Dir, "Users", user);
             Directory.CreateDirectory(dir);
-            Registry.SetValue(ProfilesProcessor.ProfileListKey + @"\S-1-5-21-100-200-300-" + (user == "alice" ? "1001" : "1002"), "ProfileImagePath", dir);
+            Registry.SetValue(ProfilesProcessor.ProfileListKey + @"\S-1-5-21-100-200-300-" + (user == "userone" ? "1001" : "1002"), "ProfileImagePath", dir);
         }
         var action = BeldavikActionProcessor.CreateFromSection("Profiles");
 
         Assert.Equal(BELDAVIKProcessActionResult.Success, action.ProcessAction());
 
-        Assert.Equal("for alice", File.ReadAllText(Path.Combine(_engine.Dir, "Users", "alice", "note.txt")));
-        Assert.Equal("for bob", File.ReadAllText(Path.Combine(_engine.Dir, "Users", "bob", "note.txt")));
+        Assert.Equal("for userone", File.ReadAllText(Path.Combine(_engine.Dir, "Users", "userone", "note.txt")));
+        Assert.Equal("for usertwo", File.ReadAllText(Path.Combine(_engine.Dir, "Users", "usertwo", "note.txt")));
         var actions = SiteTools.RegGetRegistryKey(SiteTools.JoinPath(EngineParameters.CurrentSessionRegKeyPath, "Actions"), false).GetSubKeyNames();
         Assert.Contains(action.ActionIDName.ToLower() + ".0001", actions.Select(a => a.ToLower()));
         Assert.Contains(action.ActionIDName.ToLower() + ".0002", actions.Select(a => a.ToLower()));

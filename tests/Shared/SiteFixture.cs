@@ -9,14 +9,14 @@ using Xunit;
 /// </summary>
 public class SiteFixture
 {
-    public const string Admin = "beldavikadmin", Plain = "beldavikuser", Carol = "beldavikcarol", Viewer = "beldavikviewer";
+    public const string Admin = "beldavikadmin", Plain = "beldavikuser", Added = "beldavikadded", Viewer = "beldavikviewer";
     public static readonly string Mail = "/tmp/beldavik-site/mail";
 
     public SiteFixture()
     {
         string root = AppDomain.CurrentDomain.BaseDirectory;
         while (!File.Exists(Path.Combine(root, "BeldavikScript.sln"))) root = Path.GetDirectoryName(root);
-        foreach (var user in new[] { Admin, Plain, Carol, Viewer })
+        foreach (var user in new[] { Admin, Plain, Added, Viewer })
             if (Run("id", "-u " + user) != 0) Assert.Equal(0, Run("useradd", "-M " + user));
         Assert.Equal(0, Run("bash", Path.Combine(root, "001_ASP", "start-site.sh") + " " + Admin));
     }
